@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Menyambung lintasan tanpa akhir: setiap MapSegment yang dimasuki pemain meminta satu segmen baru.
+/// </summary>
+public class MapManager : MonoBehaviour
+{
+    public static MapManager Instance { get; private set; }
+
+    [Header("Segments")]
+    public GameObject[] segmentPrefabs;
+    [Tooltip("Segmen awal yang sudah ada di scene.")]
+    public MapSegment startingSegment;
+
+    // Segmen terakhir yang dipasang; segmen berikutnya muncul di SpawnPoint miliknya.
+    private MapSegment lastSegment;
+
+    void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+        lastSegment = startingSegment;
+    }
+
+    public void SpawnNextSegment()
+    {
+        GameObject prefab = segmentPrefabs[Random.Range(0, segmentPrefabs.Length)];
+        GameObject segment = Instantiate(prefab, lastSegment.SpawnPoint.position, lastSegment.SpawnPoint.rotation);
+        lastSegment = segment.GetComponent<MapSegment>();
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for the Unity engine (not Unity's code): Rigidbody (moved by its velocity in Physics.Simulate),
+// ForceMode and Collision.
+using System;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public class Rigidbody : Component
+    {
+        [SerializeField] internal float m_Mass = 1f;
+        [SerializeField] internal bool m_UseGravity = true;
+        [SerializeField] internal bool m_IsKinematic;
+        Vector3 m_Velocity, m_AngularVelocity;
+
+        public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
+        public Vector3 angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
+        public float mass { get => m_Mass; set => m_Mass = MathF.Max(value, 1e-7f); }
+        public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
+        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+
+        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
+
+        // Forces on a kinematic body are ignored, as in Unity.
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (m_IsKinematic) return;
+            switch (mode)
+            {
+                case ForceMode.Force: m_Velocity += force / m_Mass * Time.deltaTime; break;
+                case ForceMode.Acceleration: m_Velocity += force * Time.deltaTime; break;
+                case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
+                case ForceMode.VelocityChange: m_Velocity += force; break;
+            }
+        }
+    }
+
+    // What one side of a collision learns about the other side.
+    public class Collision
+    {
+        public Collider collider { get; }
+        public GameObject gameObject { get; }
+        public Transform transform { get; }
+
+        internal Collision(Collider other)
+        {
+            collider = other;
+            gameObject = other.gameObject;
+            Rigidbody body = other.attachedRigidbody;
+            transform = body != null ? body.transform : other.transform;
+        }
+    }
+}
