@@ -55,7 +55,8 @@ public class GameDataManager : MonoBehaviour
 
     private void Start()
     {
-        int initialUserId = CurrentUserID;
+        // After a relaunch the asset holds no id yet, so the session saved at login supplies it.
+        int initialUserId = CurrentUserID > 0 ? CurrentUserID : AuthCheckManager.GetCurrentUserId();
 
         if (ActiveGameDataAsset != null && initialUserId > 0)
         {
