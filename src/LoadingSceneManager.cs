@@ -33,9 +33,9 @@ public class LoadingSceneManager : MonoBehaviour
 
     IEnumerator LoadSceneAsync()
     {
-        // The load starts at once with scene activation left on, so the new scene replaces this
-        // one as soon as it is ready; the slider animation may not reach 100% before that.
+        // Activation is held until the slider reaches 100%.
         AsyncOperation operation = SceneManager.LoadSceneAsync(sceneToLoad);
+        operation.allowSceneActivation = false;
 
         while (!operation.isDone)
         {
@@ -68,6 +68,7 @@ public class LoadingSceneManager : MonoBehaviour
                 loadingSlider.value = 1f;
                 if (progressText != null)
                     progressText.text = "100%";
+                operation.allowSceneActivation = true;
             }
 
             yield return null;

@@ -84,8 +84,9 @@ public class PurchaseManager : MonoBehaviour
 
             if (response.success)
             {
-                // Saldo dan kepemilikan mengikuti server.
-                GameDataManager.Instance.LoadUserProfileManually();
+                // Saldo dan kepemilikan mengikuti server. Profil dulu: fetch inventaris dari profil itu
+                // akan menghentikan fetch paksa yang dimulai lebih awal.
+                yield return GameDataManager.Instance.LoadUserProfileManuallyCoroutine();
                 InventoryDataManager.Instance.StartFetchInventory(true);
             }
 
