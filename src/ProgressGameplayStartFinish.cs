@@ -56,6 +56,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
     // --- Internal State ---
     private bool gameFinished = false;
     private bool enemyAlreadyFinished = false; 
+    private bool playerWasLeading = false;
     /// <summary>
     /// Always greater than 0 once Start has succeeded. It is used as the slider maximum and as a
     /// divisor.
@@ -532,9 +533,11 @@ public class ProgressGameplayStartFinish : MonoBehaviour
     {
         if (danceChildButtonsContainer == null) return;
 
-        // The container is only toggled when its state changes, not every frame.
-        if (danceChildButtonsContainer.activeSelf != isLeading)
+        // The container is only toggled when the lead changes, not every frame, so a dance button
+        // that hid it keeps it hidden while the player stays in front.
+        if (playerWasLeading != isLeading)
         {
+             playerWasLeading = isLeading;
              danceChildButtonsContainer.SetActive(isLeading);
         }
     }

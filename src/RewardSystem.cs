@@ -50,6 +50,8 @@ public class RewardSystem : MonoBehaviour
     
     public void CalculateAndDisplayReward(RaceMetrics metrics)
     {
+        // The manager is kept from Splash, so no scene reference can reach it; the singleton stands in.
+        if (gameDataManager == null) gameDataManager = GameDataManager.Instance;
         if (scoreText == null || coinText == null || gameData == null || gameDataManager == null)
         {
             Debug.LogError("[RewardSystem]: UI TextMeshProUGUI, GameData, atau GameDataManager belum terhubung!");

@@ -182,6 +182,11 @@ public class ThrowableObject : MonoBehaviour
                 energySystem.TakeDamage(powerBarReduction); 
                 Debug.Log($"Target {hitObject.name} terkena {objectType}. Energy -{powerBarReduction}!");
             }
+            else if (hitObject.GetComponentInParent<EnemyAIController>() != null)
+            {
+                // Musuh menyimpan energinya (0-100) di EnemyAIController, bukan di EnergySystem.
+                hitObject.GetComponentInParent<EnemyAIController>().TakeDamage(100f * energyPenaltyPercentage);
+            }
             
             //Logika Stun (Hanya diterapkan jika durasi > 0)
             if (immobilizationDuration > 0)

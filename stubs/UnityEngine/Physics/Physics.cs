@@ -35,6 +35,8 @@ namespace UnityEngine
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (rb == null || rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
+                rb.velocity += rb.m_PendingVelocityChange;
+                rb.m_PendingVelocityChange = Vector3.zero;
                 Vector3 v = rb.velocity;
                 if (v.sqrMagnitude > 0f) rb.transform.position += v * dt;
             }

@@ -12,6 +12,8 @@ namespace UnityEngine
         [SerializeField] internal bool m_UseGravity = true;
         [SerializeField] internal bool m_IsKinematic;
         Vector3 m_Velocity, m_AngularVelocity;
+        // Forces added since the last physics step; the step applies them, as Unity does.
+        internal Vector3 m_PendingVelocityChange;
 
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
         public Vector3 angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
@@ -21,16 +23,16 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
 
-        // Forces on a kinematic body are ignored, as in Unity.
+        // Forces on a kinematic body are ignored, as in Unity; the velocity changes at the next step.
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (m_IsKinematic) return;
             switch (mode)
             {
-                case ForceMode.Force: m_Velocity += force / m_Mass * Time.deltaTime; break;
-                case ForceMode.Acceleration: m_Velocity += force * Time.deltaTime; break;
-                case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
-                case ForceMode.VelocityChange: m_Velocity += force; break;
+                case ForceMode.Force: m_PendingVelocityChange += force / m_Mass * Time.deltaTime; break;
+                case ForceMode.Acceleration: m_PendingVelocityChange += force * Time.deltaTime; break;
+                case ForceMode.Impulse: m_PendingVelocityChange += force / m_Mass; break;
+                case ForceMode.VelocityChange: m_PendingVelocityChange += force; break;
             }
         }
     }
