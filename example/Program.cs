@@ -90,11 +90,12 @@ public static class Commands
 
     static string Key(string rest)
     {
+        // KEY may name several keys held together, joined by '+' (A+D paddles on both sides).
         string[] k = rest.Split(' ');
-        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), k[0], true);
-        EngineHost.PressKey(key);
+        KeyCode[] keys = k[0].Split('+').Select(name => (KeyCode)Enum.Parse(typeof(KeyCode), name, true)).ToArray();
+        foreach (KeyCode key in keys) EngineHost.PressKey(key);
         EngineHost.Run(k.Length > 1 ? Float(k[1]) : Frame);
-        EngineHost.ReleaseKey(key);
+        foreach (KeyCode key in keys) EngineHost.ReleaseKey(key);
         EngineHost.Step(Frame);
         return "";
     }

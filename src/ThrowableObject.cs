@@ -182,10 +182,11 @@ public class ThrowableObject : MonoBehaviour
                 energySystem.TakeDamage(powerBarReduction); 
                 Debug.Log($"Target {hitObject.name} terkena {objectType}. Energy -{powerBarReduction}!");
             }
-            else if (hitObject.GetComponentInParent<EnemyAIController>() != null)
+            else
             {
                 // Musuh menyimpan energinya (0-100) di EnemyAIController, bukan di EnergySystem.
-                hitObject.GetComponentInParent<EnemyAIController>().TakeDamage(100f * energyPenaltyPercentage);
+                EnemyAIController enemyAI = hitObject.GetComponentInParent<EnemyAIController>();
+                if (enemyAI != null) enemyAI.TakeDamage(100f * energyPenaltyPercentage);
             }
             
             //Logika Stun (Hanya diterapkan jika durasi > 0)

@@ -1,62 +1,21 @@
 // Account jobs (JOBS.md A, 1-12): Splash, Loading and Auth scenes and the account parts of MainMenu,
 // driven through the example host's commands against the server stand-in.
-using System;
 using System.Collections.Generic;
-using System.Net.Http;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
-public class AccountTests : IDisposable
+public class AccountTests : GameTest
 {
-    const string Popup = "Canvas/FeedbackPopup/Panel/Message";
-    static readonly HttpClient Http = new HttpClient();
     static WebApplication fake;
     static string fakeUrl;
-    readonly List<string> exceptions = new List<string>();
-
-    public AccountTests()
-    {
-        LanguageSelector.CurrentLanguage = "en";
-        Application.logMessageReceived += Collect;
-    }
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= Collect;
-        LanguageSelector.CurrentLanguage = "en";
-        Assert.Empty(exceptions);
-    }
-
-    void Collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception) exceptions.Add(message);
-    }
 
     // --- player's hands ---
-
-    static string Do(string command) => Harness.Do(command);
-    static string Text(string path) => EngineHost.Find(path)?.GetComponent<TMP_Text>()?.text;
-    static string Scene => SceneManager.GetActiveScene().name;
-    static bool Active(string path) => EngineHost.Find(path) != null;
-
-    static void Until(Func<bool> done, float seconds = 5f)
-    {
-        for (float t = 0; t < seconds && !done(); t += 1f / 60f) EngineHost.Step();
-        Assert.True(done());
-    }
-
-    static string PathOf(GameObject go)
-    {
-        string path = go.name;
-        for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-        return path;
-    }
 
     static string ToAuth(string prefs = null, string url = null)
     {
@@ -72,7 +31,7 @@ public class AccountTests : IDisposable
         Do("type Canvas/RegisterPanel/Username " + name);
         Do("type Canvas/RegisterPanel/Email " + email);
         Do("type Canvas/RegisterPanel/Password " + password);
-        if (EngineHost.Find("Canvas/RegisterPanel/Terms").GetComponent<Toggle>().isOn != terms) Do("click Canvas/RegisterPanel/Terms");
+        if (Get<Toggle>("Canvas/RegisterPanel/Terms").isOn != terms) Do("click Canvas/RegisterPanel/Terms");
         Do("click Canvas/RegisterPanel/RegisterButton");
         Until(() => !Active("Canvas/LoadingPanel"));
     }
@@ -110,21 +69,6 @@ public class AccountTests : IDisposable
         return PathOf(Menu.profilePanel);
     }
 
-    static string Post(string endpoint, params (string, string)[] fields)
-    {
-        var form = new FormUrlEncodedContent(Array.ConvertAll(fields, f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-        return Http.PostAsync(Harness.ServerUrl + endpoint, form).Result.Content.ReadAsStringAsync().Result;
-    }
-
-    static string FreeUrl()
-    {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return $"http://127.0.0.1:{port}";
-    }
-
     /// <summary>A server that answers every {kind}/x.php with a fixed body: "noid" (success, no user_id), "html".</summary>
     static string FakeServer(string kind)
     {
@@ -149,7 +93,7 @@ public class AccountTests : IDisposable
         Harness.Launch();
         Harness.Wait(1.5f);
         Assert.Equal("Splash", Scene); // Auth is loaded (progress 0.9) but held until minLoadingTime
-        Assert.InRange(EngineHost.Find("Canvas/ProgressBar").GetComponent<Slider>().value, 0.45f, 0.55f);
+        Assert.InRange(Get<Slider>("Canvas/ProgressBar").value, 0.45f, 0.55f);
         Assert.Equal("50%", Text("Canvas/ProgressText"));
         Until(() => Scene == "Auth", 2f);
         EngineHost.Step();
@@ -165,9 +109,9 @@ public class AccountTests : IDisposable
         Do("scene Loading");
         Harness.Wait(1f);
         Assert.Equal("Loading", Scene);
-        Assert.InRange(EngineHost.Find("Canvas/LoadingSlider").GetComponent<Slider>().value, 0.45f, 0.55f);
+        Assert.InRange(Get<Slider>("Canvas/LoadingSlider").value, 0.45f, 0.55f);
         float last = 0;
-        Until(() => { last = EngineHost.Find("Canvas/LoadingSlider")?.GetComponent<Slider>().value ?? last; return Scene == "MainMenu"; }, 1.2f);
+        Until(() => { last = Find("Canvas/LoadingSlider")?.GetComponent<Slider>().value ?? last; return Scene == "MainMenu"; }, 1.2f);
         Assert.True(last > 0.98f);
     }
 
@@ -189,7 +133,7 @@ public class AccountTests : IDisposable
         Assert.Equal(message, Text(Popup));
         Assert.DoesNotContain(log, m => m.Contains("REGISTER DEBUG"));
         Assert.True(Active("Canvas/RegisterPanel"));
-        Assert.Contains("Wrong", Post("login.php", ("username_or_email", name), ("password", "secret1")));
+        Assert.Contains("Wrong", Post("login.php", ("username_or_email", name), ("password", "secret1")).GetRawText());
     }
 
     [Fact]
@@ -220,8 +164,8 @@ public class AccountTests : IDisposable
         Assert.False(Active("Canvas/LoginPanel"));
         if (panel == "Canvas/LoginPanel") Do("click Canvas/RegisterPanel/ToLoginButton");
         Assert.False(Active(panel == "Canvas/LoginPanel" ? "Canvas/RegisterPanel" : "Canvas/LoginPanel"));
-        var field = EngineHost.Find(panel + "/Password").GetComponent<TMP_InputField>();
-        var eye = EngineHost.Find(panel + "/Password/ShowPassword").GetComponent<Image>();
+        var field = Get<TMP_InputField>(panel + "/Password");
+        var eye = Get<Image>(panel + "/Password/ShowPassword");
         Assert.Equal(("Password", "EyeOpen"), (field.contentType.ToString(), eye.sprite.name));
         Do($"click {panel}/Password/ShowPassword");
         Assert.Equal(("Standard", "EyeClosed"), (field.contentType.ToString(), eye.sprite.name));
@@ -269,7 +213,7 @@ public class AccountTests : IDisposable
         Harness.Wait(1f);
         Assert.Equal("Auth", Scene);
         Assert.False(PlayerPrefs.HasKey("IsLoggedIn"));
-        Assert.True(EngineHost.Find("Canvas/LoginPanel/LoginButton").GetComponent<Button>().interactable);
+        Assert.True(Get<Button>("Canvas/LoginPanel/LoginButton").interactable);
     }
 
     // --- 6, 7: Relaunch and log out ---
@@ -328,7 +272,7 @@ public class AccountTests : IDisposable
         Until(() => results.Count == 2);
         Assert.True(results[1].Item1);
         Assert.Equal(renamed, Text("Canvas/TopBar/Username"));
-        Assert.Contains(renamed, Post("get_profile.php", ("user_id", Scenes.Data.id_user)));
+        Assert.Contains(renamed, Post("get_profile.php", ("user_id", Scenes.Data.id_user)).GetRawText());
     }
 
     // --- 10: Change password ---
@@ -351,7 +295,7 @@ public class AccountTests : IDisposable
         Harness.Wait(0.3f);
         Assert.Equal(message, Text(Popup));
         Assert.True(Active(panel));
-        if (name != "") Assert.Contains("\"success\":true", Post("login.php", ("username_or_email", name), ("password", "secret1")));
+        if (name != "") Assert.Contains("\"success\":true", Post("login.php", ("username_or_email", name), ("password", "secret1")).GetRawText());
     }
 
     [Fact]
@@ -364,7 +308,7 @@ public class AccountTests : IDisposable
         Do($"type {panel}/NewPassword secret2");
         Do($"click {panel}/ConfirmButton");
         Until(() => Text(Popup) == "Current password is incorrect.");
-        Assert.Equal("secret2", EngineHost.Find(panel + "/NewPassword").GetComponent<TMP_InputField>().text);
+        Assert.Equal("secret2", Get<TMP_InputField>(panel + "/NewPassword").text);
 
         Do($"type {panel}/CurrentPassword secret1");
         Do($"click {panel}/ConfirmButton");
@@ -372,7 +316,7 @@ public class AccountTests : IDisposable
         Assert.False(Active(panel));
         Assert.True(Active(profile + "/Account"));
         Do($"click {profile}/Account/ChangePasswordButton");
-        Assert.Equal("", EngineHost.Find(panel + "/CurrentPassword").GetComponent<TMP_InputField>().text);
+        Assert.Equal("", Get<TMP_InputField>(panel + "/CurrentPassword").text);
 
         AuthCheckManager.ClearLoginSession();
         Login(name, "secret1");

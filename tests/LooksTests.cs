@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>Job 40 (issue 11): the looks parts as GamePlay carries them, and their rules.</summary>
 public class LooksTests
@@ -46,14 +46,12 @@ public class LooksTests
         Assert.Contains(cloud.GetComponent<SpriteRenderer>().sprite, cloud.GetComponent<RandomSpriteGenerator>().possibleSprites);
 
         var order = Named("Flag").GetComponent<MaterialOrderEnsurer>();
-        Assert.Equal("called", Harness.Do("call " + Path(order.transform) + " MaterialOrderEnsurer.EnsureTargetMaterialIsAtElement1"));
+        Assert.Equal("called", Harness.Do("call " + PathOf(order.gameObject) + " MaterialOrderEnsurer.EnsureTargetMaterialIsAtElement1"));
         Assert.Equal(new[] { "Trim", "Cloth" }, R("Flag").sharedMaterials.Select(m => m.name));
 
         var cull = UnityEngine.Object.FindObjectOfType<SetLayerCullDistances>();
         Assert.Equal(cull.cullDistance, cull.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer(cull.targetLayerName)]);
     }
-
-    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     [Theory]
     [InlineData("", "T")]
@@ -155,14 +153,11 @@ public class GameDataRulesTests
         return data;
     }
 
-    static readonly HttpClient http = new HttpClient();
-
-    static JsonElement Post(string endpoint, params (string, string)[] fields)
+    /// <summary>Harness.Post, asserting that the server answers success.</summary>
+    static JsonElement Post(string endpoint, params (string, object)[] fields)
     {
-        var body = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-        string text = http.PostAsync(Harness.ServerUrl + endpoint, body).Result.Content.ReadAsStringAsync().Result;
-        JsonElement json = JsonDocument.Parse(text).RootElement;
-        Assert.True(json.GetProperty("success").GetBoolean(), text);
+        JsonElement json = Harness.Post(endpoint, fields);
+        Assert.True(json.GetProperty("success").GetBoolean(), json.GetRawText());
         return json;
     }
 
@@ -266,7 +261,7 @@ public class GameDataRulesTests
     [Fact]
     public void CachedInventoryLookupsKeepDuplicatesInTheListButNotInTheIdSet()
     {
-        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+        string prefs = NewPrefsFile();
         PlayerPrefs.FilePath = prefs;
         PlayerPrefs.SetString("UserInventoryDataCache", Cache((51, 7, 4), (51, 7, 4), (2, 1, 1)));
         Harness.Launch(prefs);
@@ -284,7 +279,7 @@ public class GameDataRulesTests
     [InlineData("{not json", false)]
     public void EmptyOrBrokenCacheLeavesInventoryUnloadedAndEmpty(string cache, bool keptKey)
     {
-        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+        string prefs = NewPrefsFile();
         PlayerPrefs.FilePath = prefs;
         PlayerPrefs.SetString("UserInventoryDataCache", cache);
         Harness.Launch(prefs);

@@ -1,80 +1,29 @@
 // Main menu jobs (JOBS.md B, 13-23): the MainMenu scene of the example host, reached with a saved session
 // (what a relaunch does) for players made and stocked through the server stand-in.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
-public class MainMenuTests : IDisposable
+public class MainMenuTests : GameTest
 {
-    const string Popup = "Canvas/FeedbackPopup/Panel/Message";
     const string Content = "Canvas/InventoryPanel/Content";
-    static readonly HttpClient Http = new HttpClient();
-    readonly List<string> exceptions = new List<string>();
-
-    public MainMenuTests()
-    {
-        LanguageSelector.CurrentLanguage = "en";
-        Application.logMessageReceived += Collect;
-    }
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= Collect;
-        LanguageSelector.CurrentLanguage = "en";
-        Assert.Empty(exceptions);
-    }
-
-    void Collect(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception) exceptions.Add(message);
-    }
 
     // --- hands and eyes ---
 
-    static string Do(string command) => Harness.Do(command);
-    static string Text(string path) => EngineHost.Find(path)?.GetComponent<TMP_Text>()?.text;
-    static bool Active(string path) => EngineHost.Find(path) != null;
-    static string Scene => SceneManager.GetActiveScene().name;
-    static T Get<T>(string path) where T : Component => EngineHost.Find(path).GetComponent<T>();
-    static string[] Cards() => EngineHost.Find(Content).GetComponentsInChildren<InventoryCardDisplay>().Select(c => c.name).ToArray();
+    static string[] Cards() => Find(Content).GetComponentsInChildren<InventoryCardDisplay>().Select(c => c.name).ToArray();
     static string Card(int item, int skin) => $"{Content}/Card_Item_{item}_SkinCat_{skin}_Spawned";
-
-    static void Until(Func<bool> done, float seconds = 5f)
-    {
-        for (float t = 0; t < seconds && !done(); t += 1f / 60f) EngineHost.Step();
-        Assert.True(done());
-    }
-
-    static JsonElement Post(string endpoint, string form)
-    {
-        var body = new StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
-        string json = Http.PostAsync(Harness.ServerUrl + endpoint, body).Result.Content.ReadAsStringAsync().Result;
-        return JsonDocument.Parse(json).RootElement.Clone();
-    }
 
     /// <summary>A registered player with extra coins and bought items, and a prefs file holding the saved session.</summary>
     static (int id, string prefs) Player(bool storyDone = true, int extraCoins = 0, params int[] coinItems)
     {
-        if (Harness.ServerUrl == null) Harness.Launch();
-        string name = Harness.NewName();
-        Post("register.php", $"username={name}&email={name}@mail.test&password=secret1");
-        int id = Post("login.php", $"username_or_email={name}&password=secret1").GetProperty("user_id").GetInt32();
-        if (extraCoins > 0) Post("update_rewards.php", $"user_id={id}&coin_reward={extraCoins}&high_score_candidate=0");
+        var (id, prefs) = NewSession(storyDone, extraCoins);
         var prices = new Dictionary<int, int> { [1] = 300, [2] = 1200, [4] = 200, [6] = 400, [51] = 100 };
         foreach (int item in coinItems)
-            Assert.True(Post("purchase_item.php", $"user_id={id}&item_id={item}&currency=coin&price={prices[item]}").GetProperty("success").GetBoolean());
-        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
-        PlayerPrefs.FilePath = prefs;
-        PlayerPrefs.SetInt("IsLoggedIn", 1);
-        PlayerPrefs.SetInt("CurrentUserID", id);
-        if (storyDone) PlayerPrefs.SetInt("SudahStoryMode", 1);
+            Assert.True(Post("purchase_item.php", ("user_id", id), ("item_id", item), ("currency", "coin"), ("price", prices[item])).GetProperty("success").GetBoolean());
         return (id, prefs);
     }
 
@@ -175,7 +124,7 @@ public class MainMenuTests : IDisposable
         Assert.Equal("TabActive", Get<Image>(tabs + "TabGeneral").sprite.name);
         Assert.Equal(Color.yellow, Get<TMP_Text>(tabs + "TabGeneral/Label").color);
         Assert.True(Active("Canvas/SettingsPanel/GeneralTab") && !Active("Canvas/SettingsPanel/GraphicsTab"));
-        Assert.Equal(1.05f, EngineHost.Find("Canvas/SettingsPanel/GeneralTab").transform.localScale.x, 3);
+        Assert.Equal(1.05f, Find("Canvas/SettingsPanel/GeneralTab").transform.localScale.x, 3);
 
         Do("click " + tabs + "TabGraphics");
         Assert.True(Active("Canvas/SettingsPanel/GraphicsTab") && !Active("Canvas/SettingsPanel/GeneralTab"));
@@ -183,7 +132,7 @@ public class MainMenuTests : IDisposable
         Assert.Equal("TabDefault", Get<Image>(tabs + "TabGeneral").sprite.name);
         Assert.Equal(Color.white, Get<TMP_Text>(tabs + "TabGeneral/Label").color);
         Assert.Equal(Color.yellow, Get<TMP_Text>(tabs + "TabGraphics/Label").color);
-        Transform graphicsTab = EngineHost.Find("Canvas/SettingsPanel/GraphicsTab").transform;
+        Transform graphicsTab = Find("Canvas/SettingsPanel/GraphicsTab").transform;
         Assert.Equal(1.05f, graphicsTab.localScale.x, 3);
         Assert.Equal(1f, menu.menuItems[0].menuPanel.transform.localScale.x, 3);
 
@@ -225,7 +174,7 @@ public class MainMenuTests : IDisposable
         Assert.Equal("600", Text("Canvas/TopBar/Coin"));
 
         ToMainMenu(prefs);
-        var buttons = EngineHost.Find("Canvas/DailyReward").GetComponentsInChildren<DailyRewardButton>(true);
+        var buttons = Find("Canvas/DailyReward").GetComponentsInChildren<DailyRewardButton>(true);
         Until(() => buttons.All(b => b.GetComponent<Button>().interactable == (b.dayNumber == 2)));
         Assert.False(Active("Canvas/DailyReward/Panel"));
     }
@@ -248,9 +197,9 @@ public class MainMenuTests : IDisposable
         Do("click " + Card(4, 2));
         Assert.Equal("Baju Merah", Text("Canvas/InventoryPanel/Detail/Panel/Name"));
         Assert.Equal("A bright red outfit for the whole rowing crew.", Text("Canvas/InventoryPanel/Detail/Panel/Description"));
-        Renderer model = EngineHost.Find("Canvas/InventoryPanel/Detail/Preview/Model_4(Clone)").GetComponent<Renderer>();
+        Renderer model = Get<Renderer>("Canvas/InventoryPanel/Detail/Preview/Model_4(Clone)");
         Assert.Same(Scenes.Items.GetMapping(4).skinMaterial, model.sharedMaterial);
-        Assert.Equal(1.1f, EngineHost.Find(Card(4, 2)).transform.localScale.x, 3);
+        Assert.Equal(1.1f, Find(Card(4, 2)).transform.localScale.x, 3);
         Do("click " + Card(4, 2));
         Assert.False(Active("Canvas/InventoryPanel/Detail/Panel"));
         Assert.False(Active("Canvas/InventoryPanel/Detail/Preview/Model_4(Clone)"));
@@ -258,18 +207,18 @@ public class MainMenuTests : IDisposable
         // A boat keeps its own material. EQUIP item 1, then item 2 of the same skin category unequips it.
         Do("click Canvas/InventoryPanel/Boats");
         Do("click " + Card(1, 1));
-        Assert.Equal("ModelMaterial_1", EngineHost.Find("Canvas/InventoryPanel/Detail/Preview/Model_1(Clone)").GetComponent<Renderer>().sharedMaterial.name);
+        Assert.Equal("ModelMaterial_1", Get<Renderer>("Canvas/InventoryPanel/Detail/Preview/Model_1(Clone)").sharedMaterial.name);
         Equip(1, 1, "EQUIP");
         Assert.True(Active(Card(1, 1) + "/Equipped"));
         Equip(2, 1, "EQUIP");
         Assert.True(Active(Card(2, 1) + "/Equipped"));
         Assert.False(Active(Card(1, 1) + "/Equipped"));
-        var equipped = Post("get_inventory.php", $"user_id={id}").GetProperty("inventory").EnumerateArray()
+        var equipped = Post("get_inventory.php", ("user_id", id)).GetProperty("inventory").EnumerateArray()
             .Where(i => i.GetProperty("is_equipped").GetInt32() == 1).Select(i => i.GetProperty("item_id").GetInt32());
         Assert.Equal(new[] { 2 }, equipped);
         Equip(2, 1, "UNEQUIP");
         Assert.False(Active(Card(2, 1) + "/Equipped"));
-        Assert.DoesNotContain(Post("get_inventory.php", $"user_id={id}").GetProperty("inventory").EnumerateArray(),
+        Assert.DoesNotContain(Post("get_inventory.php", ("user_id", id)).GetProperty("inventory").EnumerateArray(),
             i => i.GetProperty("is_equipped").GetInt32() == 1);
     }
 
@@ -291,7 +240,7 @@ public class MainMenuTests : IDisposable
         Assert.Contains("Jalur Kuantan", PlayerPrefs.GetString("UserInventoryDataCache"));
 
         // Bought elsewhere after this session: the next launch shows the cached items only.
-        Post("purchase_item.php", $"user_id={id}&item_id=4&currency=coin&price=200");
+        Post("purchase_item.php", ("user_id", id), ("item_id", 4), ("currency", "coin"), ("price", 200));
         ToMainMenu(prefs);
         Assert.True(InventoryDataManager.Instance.IsInventoryLoaded());
         Do("click Canvas/MainPanel/Inventory");

@@ -1,29 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
-using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// <summary>The race (jobs 27-37), the in-race shop (26) and FeedbackPopupSkill (12) in the GamePlay scene.</summary>
 public class RaceTests
 {
-    static readonly HttpClient http = new HttpClient();
     const KeyCode A = KeyCode.A, D = KeyCode.D;
-
-    static JsonElement Post(string endpoint, params (string key, string value)[] fields)
-    {
-        var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.key, f.value)));
-        string body = http.PostAsync(Harness.ServerUrl + endpoint, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonDocument.Parse(body).RootElement;
-    }
-
-    static JsonElement Profile(int id) => Post("get_profile.php", ("user_id", id.ToString())).GetProperty("data");
 
     /// <summary>
     /// A new player logged in over HTTP, whose session (the keys a login saves) relaunches the game;
@@ -31,12 +17,7 @@ public class RaceTests
     /// </summary>
     static int StartRace(string language = "en")
     {
-        if (Harness.ServerUrl == null) Harness.Launch();
-        string name = Harness.NewName();
-        Post("register.php", ("username", name), ("email", name + "@race.test"), ("password", "secret1"));
-        int id = Post("login.php", ("username_or_email", name), ("password", "secret1")).GetProperty("user_id").GetInt32();
-        string prefs = Path.Combine(Path.GetTempPath(), "race-" + name + ".json");
-        File.WriteAllText(prefs, "{\"int\":{\"IsLoggedIn\":1,\"CurrentUserID\":" + id + ",\"SudahStoryMode\":1},\"float\":{},\"string\":{}}");
+        var (id, prefs) = NewSession();
         LanguageSelector.CurrentLanguage = language;
         Harness.Launch(prefs);
         Assert.True(RunUntil(() => Scenes.Data.id_user == id.ToString(), 5f)); // the profile is loaded
@@ -46,24 +27,10 @@ public class RaceTests
     }
 
     static void ToGo() => Harness.Wait(5.05f);
-    static GameObject Find(string path) => EngineHost.Find(path);
-    static T Get<T>(string path) => Find(path).GetComponent<T>();
-    static string Text(string path) => Get<TMP_Text>(path).text;
     static Transform Player => Find("PlayerBoat").transform;
     static EnergySystem Energy => Get<EnergySystem>("PlayerBoat");
     static void Hold(params KeyCode[] keys) { foreach (KeyCode k in keys) EngineHost.PressKey(k); }
     static void Release(params KeyCode[] keys) { foreach (KeyCode k in keys) EngineHost.ReleaseKey(k); }
-
-    /// <summary>Runs frame by frame until the condition holds (at most the given game time); returns whether it did.</summary>
-    static bool RunUntil(Func<bool> condition, float seconds)
-    {
-        for (int i = 0; i < seconds * 60f; i++)
-        {
-            if (condition()) return true;
-            EngineHost.Step();
-        }
-        return condition();
-    }
 
     // ---- 27. Countdown and progress ----
 
@@ -360,7 +327,7 @@ public class RaceTests
         Assert.StartsWith("Returning to Lobby in: ", Text("Canvas/FinishPanel/Panel/ReturnCountdown"));
         if (paddleFromGo) Harness.Do("key Mouse0");
         else Harness.Wait(6.1f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Scene);
     }
 
     [Theory]

@@ -1,40 +1,17 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
-using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static Harness;
 
 /// <summary>Shop scene (jobs 24, 25 and the ConfirmationPopup of job 12) against the server stand-in.</summary>
-public class ShopTests : IDisposable
+public class ShopTests : GameTest
 {
     const string Detail = "Canvas/ShopDetail/Panel/", Confirm = "Canvas/ConfirmationPopup/Panel/";
-    static readonly HttpClient http = new HttpClient();
-    readonly List<string> exceptions = new List<string>();
     int user;
 
-    public ShopTests() => Application.logMessageReceived += Collect;
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= Collect;
-        LanguageSelector.CurrentLanguage = "en";
-    }
-
-    void Collect(string condition, string stack, LogType type)
-    {
-        if (type == LogType.Exception && SceneManager.GetActiveScene().name == "Shop") exceptions.Add(condition + "\n" + stack);
-    }
-
-    static JsonElement Post(string endpoint, params (string key, object value)[] fields)
-    {
-        var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.key, f.value.ToString())));
-        string body = http.PostAsync(Harness.ServerUrl + endpoint, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonDocument.Parse(body).RootElement;
-    }
+    // Exceptions count only while the Shop scene is active, and the tests check them where they choose.
+    public ShopTests() : base(checkAtEnd: false, onlyInScene: "Shop") { }
 
     /// <summary>
     /// A returning player opens the shop: registered and logged in on the server, the session saved as the
@@ -42,25 +19,13 @@ public class ShopTests : IDisposable
     /// </summary>
     void OpenShop(int raceCoins = 0)
     {
-        if (Harness.ServerUrl == null) Harness.Launch();
-        string name = Harness.NewName();
-        Post("register.php", ("username", name), ("email", name + "@mail.test"), ("password", "secret1"));
-        user = Post("login.php", ("username_or_email", name), ("password", "secret1")).GetProperty("user_id").GetInt32();
-        if (raceCoins > 0) Post("update_rewards.php", ("user_id", user), ("coin_reward", raceCoins), ("high_score_candidate", 0));
-        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), name + ".json");
-        PlayerPrefs.FilePath = prefs;
-        PlayerPrefs.SetInt("IsLoggedIn", 1);
-        PlayerPrefs.SetInt("CurrentUserID", user);
-        PlayerPrefs.SetInt("SudahStoryMode", 1);
+        (user, string prefs) = NewSession(extraCoins: raceCoins);
         Harness.Launch(prefs);
         Harness.Wait(3.3f);
         Harness.Do("scene Shop");
         Harness.Wait(0.3f);
     }
 
-    static string Text(string path) => EngineHost.Find(path)?.GetComponent<TMP_Text>().text;
-    static bool Shown(string path) => EngineHost.Find(path) != null;
-    JsonElement Profile() => Post("get_profile.php", ("user_id", user)).GetProperty("data");
     int Owned(int item) => Post("get_inventory.php", ("user_id", user)).GetProperty("inventory").EnumerateArray()
         .Where(i => i.GetProperty("item_id").GetInt32() == item).Select(i => i.GetProperty("quantity").GetInt32()).FirstOrDefault();
 
@@ -77,27 +42,27 @@ public class ShopTests : IDisposable
     public void CatalogueListsTheServerItemsAndDetailShowsOne()
     {
         OpenShop();
-        JsonElement[] items = JsonDocument.Parse(http.GetStringAsync(Harness.ServerUrl + "get_all_shop_items.php").Result)
+        JsonElement[] items = JsonDocument.Parse(Http.GetStringAsync(Harness.ServerUrl + "get_all_shop_items.php").Result)
             .RootElement.GetProperty("data").EnumerateArray().ToArray();
         Assert.Equal(9, items.Length);
         foreach (JsonElement item in items)
             Assert.Equal(item.GetProperty("name").GetString(), Text($"Canvas/ShopList/Content/Item_{item.GetProperty("id_item").GetInt32()}/Name"));
-        Assert.False(Shown(Detail));
+        Assert.False(Active(Detail));
 
         Assert.Equal("clicked", Harness.Do("click Canvas/ShopList/Content/Item_2/Detail"));
         Assert.Equal("Jalur Naga", Text(Detail + "Name"));
         Assert.Equal("A long boat carved with a dragon's head at the bow, now at a special price.", Text(Detail + "Description"));
         Assert.Equal("1200", Text(Detail + "CoinBuy/Price"));
         Assert.Equal("20", Text(Detail + "DiamondBuy/Price"));
-        Assert.False(Shown(Detail + "RupiahBuy"));
+        Assert.False(Active(Detail + "RupiahBuy"));
         Assert.Equal("600", Text(Detail + "ItemValue/CoinValue/Value"));
         Assert.Contains("sprite=CoinIcon", Harness.Do("show " + Detail + "ItemValue/CoinValue/Icon"));
         Assert.Equal("10", Text(Detail + "ItemValue/DiamondValue/Value"));
-        Assert.True(Shown("ShopPreview/ModelSpawn/Model_2(Clone)"));
+        Assert.True(Active("ShopPreview/ModelSpawn/Model_2(Clone)"));
 
         Assert.Equal("clicked", Harness.Do("click " + Detail + "Close"));
-        Assert.False(Shown(Detail));
-        Assert.Equal(0, EngineHost.Find("ShopPreview/ModelSpawn").transform.childCount);
+        Assert.False(Active(Detail));
+        Assert.Equal(0, Find("ShopPreview/ModelSpawn").transform.childCount);
         Assert.Empty(exceptions);
     }
 
@@ -115,15 +80,15 @@ public class ShopTests : IDisposable
         Assert.Equal(diamond, Text(Detail + "DiamondBuy/Price"));
         Assert.Equal(rupiah, Text(Detail + "RupiahBuy/SpecialPrice"));
         if (rupiah != null) Assert.Equal("", Text(Detail + "RupiahBuy/RegularPrice"));
-        Assert.False(Shown(Detail + "RupiahBuy/SpecialIndicator"));
+        Assert.False(Active(Detail + "RupiahBuy/SpecialIndicator"));
         Assert.Equal(valueCoin, Text(Detail + "ItemValue/CoinValue/Value"));
         Assert.Equal(valueDiamond, Text(Detail + "ItemValue/DiamondValue/Value"));
-        Assert.Equal(valueCoin != null || valueDiamond != null, Shown(Detail + "ItemValue"));
+        Assert.Equal(valueCoin != null || valueDiamond != null, Active(Detail + "ItemValue"));
 
         // Slot 0 of the model: the skin material for category 2, the model's own otherwise.
         ItemData data = ShopDataManager.Instance.GetItemById(item);
         ItemAssetMapping.ItemMapping mapping = Scenes.Items.GetMapping(data.item_object_id);
-        Material slot0 = EngineHost.Find("ShopPreview/ModelSpawn").GetComponentInChildren<MeshRenderer>().sharedMaterials[0];
+        Material slot0 = Find("ShopPreview/ModelSpawn").GetComponentInChildren<MeshRenderer>().sharedMaterials[0];
         if (data.category_id == 2) Assert.Same(mapping.skinMaterial, slot0);
         else Assert.StartsWith("ModelMaterial_" + data.item_object_id, slot0.name);
         Assert.Empty(exceptions);
@@ -137,11 +102,11 @@ public class ShopTests : IDisposable
         ShopDetailPanel.Instance.DisplayItemDetails(sale);
         Assert.Equal("<strikethrough><color=#808080>Rp 150.000</color></strikethrough>", Text(Detail + "RupiahBuy/RegularPrice"));
         Assert.Equal("Rp 99.000", Text(Detail + "RupiahBuy/SpecialPrice"));
-        Assert.True(Shown(Detail + "RupiahBuy/SpecialIndicator"));
+        Assert.True(Active(Detail + "RupiahBuy/SpecialIndicator"));
 
         Harness.Do("click Canvas/ShopList/Content/Item_5/Detail");
         Assert.Equal("", Text(Detail + "RupiahBuy/RegularPrice"));
-        Assert.False(Shown(Detail + "RupiahBuy/SpecialIndicator"));
+        Assert.False(Active(Detail + "RupiahBuy/SpecialIndicator"));
     }
 
     [Fact]
@@ -153,12 +118,12 @@ public class ShopTests : IDisposable
         Harness.Do("click " + Detail + "CoinBuy");
         Assert.Equal("Buy Jalur Naga for 1200 coin?", Text(Confirm + "Message"));
         Harness.Do("click " + Confirm + "Confirm");
-        Assert.False(Shown(Confirm));
+        Assert.False(Active(Confirm));
         Harness.Wait(0.3f);
 
-        Assert.Equal("You bought Jalur Naga.", Text("Canvas/FeedbackPopup/Panel/Message"));
+        Assert.Equal("You bought Jalur Naga.", Text(Popup));
         Assert.Equal("300", Text("Canvas/TopBar/Coin"));
-        Assert.Equal(300, Profile().GetProperty("coin").GetInt32());
+        Assert.Equal(300, Profile(user).GetProperty("coin").GetInt32());
         Assert.Equal(1, Owned(2));
         Assert.Empty(exceptions);
     }
@@ -168,12 +133,12 @@ public class ShopTests : IDisposable
     {
         OpenShop();
         Buy(6, "DiamondBuy");
-        Assert.Equal("You bought Dayung Ukir.", Text("Canvas/FeedbackPopup/Panel/Message"));
+        Assert.Equal("You bought Dayung Ukir.", Text(Popup));
         Assert.Equal("2", Text("Canvas/TopBar/Diamond"));
-        Assert.False(Shown(Detail + "CoinBuy"));
-        Assert.False(Shown(Detail + "DiamondBuy"));
+        Assert.False(Active(Detail + "CoinBuy"));
+        Assert.False(Active(Detail + "DiamondBuy"));
         Harness.Do("click Canvas/ShopList/Content/Item_6/Detail");
-        Assert.False(Shown(Detail + "CoinBuy"));
+        Assert.False(Active(Detail + "CoinBuy"));
         Assert.Equal("Dayung Ukir", Text(Detail + "Name"));
     }
 
@@ -182,13 +147,13 @@ public class ShopTests : IDisposable
     {
         OpenShop();
         Buy(51, "CoinBuy");
-        Assert.True(Shown(Detail + "CoinBuy"));
+        Assert.True(Active(Detail + "CoinBuy"));
         Harness.Do("click Canvas/FeedbackPopup/Panel/Close");
         Buy(51, "CoinBuy");
         Buy(53, "CoinBuy");
         Buy(53, "CoinBuy");
-        Assert.Equal("You bought Random Throw Item.", Text("Canvas/FeedbackPopup/Panel/Message"));
-        Assert.True(Shown(Detail + "CoinBuy"));
+        Assert.Equal("You bought Random Throw Item.", Text(Popup));
+        Assert.True(Active(Detail + "CoinBuy"));
         Assert.Equal("0", Text("Canvas/TopBar/Coin"));
         Assert.Equal(2, Owned(51));
         Assert.Equal(2, Owned(53));
@@ -203,14 +168,14 @@ public class ShopTests : IDisposable
         Harness.Do("click " + Detail + "CoinBuy");
         Assert.Equal("Buy Jalur Kuantan for 300 coin?", Text(Confirm + "Message"));
         Assert.Equal("clicked", Harness.Do("click " + Confirm + "Cancel"));
-        Assert.False(Shown(Confirm));
+        Assert.False(Active(Confirm));
         Harness.Wait(0.3f);
 
-        Assert.False(Shown("Canvas/FeedbackPopup/Panel"));
+        Assert.False(Active("Canvas/FeedbackPopup/Panel"));
         Assert.Equal("500", Text("Canvas/TopBar/Coin"));
-        Assert.Equal(500, Profile().GetProperty("coin").GetInt32());
+        Assert.Equal(500, Profile(user).GetProperty("coin").GetInt32());
         Assert.Equal(0, Owned(1));
-        Assert.True(Shown(Detail + "CoinBuy"));
+        Assert.True(Active(Detail + "CoinBuy"));
     }
 
     [Theory]
@@ -223,11 +188,11 @@ public class ShopTests : IDisposable
         OpenShop();
         LanguageSelector.CurrentLanguage = language;
         Buy(item, button);
-        Assert.Equal(message, Text("Canvas/FeedbackPopup/Panel/Message"));
+        Assert.Equal(message, Text(Popup));
         Assert.Equal("500", Text("Canvas/TopBar/Coin"));
         Assert.Equal("10", Text("Canvas/TopBar/Diamond"));
         Assert.Equal(0, Owned(item));
-        Assert.True(Shown(Detail + button));
+        Assert.True(Active(Detail + button));
         Assert.Empty(exceptions);
     }
 
@@ -236,12 +201,12 @@ public class ShopTests : IDisposable
     {
         OpenShop();
         Harness.Do("click Canvas/Navbar/Settings");
-        Assert.True(Shown("Canvas/SettingsPanel"));
+        Assert.True(Active("Canvas/SettingsPanel"));
         Harness.Do("click Canvas/SettingsPanel/Close");
-        Assert.False(Shown("Canvas/SettingsPanel"));
+        Assert.False(Active("Canvas/SettingsPanel"));
         Harness.Do("click Canvas/Navbar/Home");
-        Assert.True(Shown("Canvas/LoadingPanel"));
+        Assert.True(Active("Canvas/LoadingPanel"));
         Harness.Wait(0.2f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Scene);
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 /// <summary>Jobs 38-39 (issue 10): StoryMode as the example host builds it.</summary>
 public class StoryTests
@@ -16,9 +16,9 @@ public class StoryTests
     {
         Harness.Launch();
         Assert.Equal("scene StoryMode", Harness.Do("scene StoryMode"));
-        player = EngineHost.Find("Player").GetComponent<CharacterMovement>();
+        player = Get<CharacterMovement>("Player");
         anim = player.animator;
-        cutscenes = EngineHost.Find("CutsceneManager").GetComponent<VideoCutsceneManager>();
+        cutscenes = Get<VideoCutsceneManager>("CutsceneManager");
         if (!skipIntro) return;
         Harness.Wait(3.1f);
         Assert.Equal("clicked", Harness.Do("click Canvas/VideoPanel/SkipButton"));
@@ -80,7 +80,7 @@ public class StoryTests
         Assert.StartsWith("no active object", Harness.Do("show Canvas/Indicator"));
         Harness.Wait(6.1f);                                  // plays to its end
         Assert.True(player.canMove);
-        Assert.Null(EngineHost.Find("Area1"));
+        Assert.Null(Find("Area1"));
         Assert.True(cutscenes.daftarVideo[0].sudahTonton);
 
         Harness.Do("key W 1.4");                             // into Area2
@@ -88,15 +88,16 @@ public class StoryTests
         Assert.Equal("clicked", Harness.Do("click Canvas/Indicator/WatchButton"));
         Harness.Wait(3.1f);
         Assert.Equal("clicked", Harness.Do("click Canvas/VideoPanel/SkipButton"));
-        Assert.Equal("StoryMode", SceneManager.GetActiveScene().name);
+        Assert.Equal("StoryMode", Scene);
+        Assert.Equal(0, PlayerPrefs.GetInt("SudahStoryMode"));   // done only once the race is reached
         Harness.Wait(1.6f);
-        Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
+        Assert.Equal("GamePlay", Scene);
 
         Assert.Equal(1, PlayerPrefs.GetInt("SudahStoryMode"));
         Harness.Do("scene MainMenu");                        // Play no longer sends this player to the story
         Assert.Equal("clicked", Harness.Do("click Canvas/MainPanel/Play"));
         Harness.Wait(0.1f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Scene);
     }
 
     [Theory]
@@ -106,7 +107,7 @@ public class StoryTests
     public void RunsOnlyPastThreeQuartersOfTheStick(float dy, bool runs, float speed)
     {
         Story();
-        GameObject stick = EngineHost.Find("Canvas/Joystick");
+        GameObject stick = Find("Canvas/Joystick");
         float z = Pos.z;
         UIHost.PointerDown(stick, Vector2.zero);
         UIHost.Drag(stick, new Vector2(0f, dy));
@@ -148,11 +149,11 @@ public class StoryTests
         Harness.Do("key E");
         Assert.False(player.canMove);
         Harness.Wait(6.1f + 2f);
-        Assert.Equal("StoryMode", SceneManager.GetActiveScene().name);
+        Assert.Equal("StoryMode", Scene);
 
         Harness.Do("key W 1.4");
         Harness.Do("key E");
         Harness.Wait(6.1f + 1.6f);
-        Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
+        Assert.Equal("GamePlay", Scene);
     }
 }

@@ -201,6 +201,8 @@ public static partial class Scenes
         Kit.Set(progress, "rewardSystem", reward);
 
         GamePlayLooks(world, camera);
+        // The story leads here, so reaching the race marks it done (SudahStoryMode).
+        Kit.Add<SudahStoryMode>("StoryProgress");
     }
 
     static GameObject Throwable(string name, ThrowableType type)

@@ -11,7 +11,7 @@ public static partial class Scenes
     /// trigger boxes straight ahead; Canvas/Joystick, Canvas/CameraTouch (MobileCameraTouch),
     /// Canvas/Indicator/{Message,WatchButton}, Canvas/VideoPanel/{Screen,SkipButton};
     /// CutsceneManager (VideoCutsceneManager, VideoPlayer: Intro 8 s, area videos 6 s, skip after 3 s,
-    /// then GamePlay); StoryProgress (SudahStoryMode).
+    /// then GamePlay, which holds SudahStoryMode: the story's last step).
     /// </summary>
     static void StoryMode()
     {
@@ -72,8 +72,6 @@ public static partial class Scenes
             StoryArea("Area1", 8f, "Dermaga: tekan E untuk melihat cara mendayung", "Video_Dermaga"),
             StoryArea("Area2", 16f, "Pasar Terapung: tekan E untuk melihat aturan balapan", "Video_Pasar"),
         };
-
-        Kit.Add<SudahStoryMode>("StoryProgress");
     }
 
     static AnimationClip StoryClip(string name, float length) => new AnimationClip { name = name, length = length };
