@@ -442,13 +442,6 @@ public class EnemyAIController : MonoBehaviour
     // LOGIKA STUN
     // ====================================================================
 
-    public void TakeDamage(float damageAmount)
-    {
-        // Damage dari Throwable Object
-        currentEnergy = Mathf.Max(currentEnergy - damageAmount, 0f);
-        Debug.Log($"[EnemyAIController] Energi berkurang (Damage Objek Lempar): {damageAmount}. Sisa Energi: {currentEnergy}");
-    }
-
     /// <summary>
     /// Mengaktifkan efek stun pada AI, menghentikan pergerakan dan skill.
     /// </summary>

@@ -94,7 +94,7 @@ public class EnemyThrowLauncher : MonoBehaviour
     }
     
     /// <summary>
-    /// Logika untuk menembak otomatis (Tanpa Inventori).
+    /// Logika untuk menembak otomatis; item skill dari inventori dilempar lebih dulu.
     /// </summary>
     private void HandleAutomaticThrow()
     {
@@ -106,7 +106,13 @@ public class EnemyThrowLauncher : MonoBehaviour
 
         if (distance <= detectionRange)
         {
-            TryAutomaticThrow();
+            // Items from a mystery box are thrown first, on the same cooldown.
+            if (itemInventory.Any(kv => kv.Value > 0))
+            {
+                nextThrowTime = Time.time + throwInterval;
+                ThrowItemSkill();
+            }
+            else TryAutomaticThrow();
         }
     }
     

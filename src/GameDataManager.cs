@@ -118,7 +118,7 @@ public class GameDataManager : MonoBehaviour
         {
             if (success && InventoryDataManager.Instance != null)
             {
-                InventoryDataManager.Instance.StartFetchInventory(false);
+                InventoryDataManager.Instance.StartFetchInventory(true);
             }
         }));
 

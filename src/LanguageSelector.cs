@@ -79,8 +79,7 @@ public class LanguageSelector : MonoBehaviour
     /// </summary>
     private static void UpdateAllTextsStatic()
     {
-        // Only active LocalizationText objects are found, so inactive ones keep the old text until
-        // they refresh on their own.
+        // Only active LocalizationText objects are found; inactive ones refresh in OnEnable.
         LocalizationText[] allLocalizedTexts = FindObjectsOfType<LocalizationText>();
         foreach (LocalizationText text in allLocalizedTexts)
         {

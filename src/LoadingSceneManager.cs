@@ -33,9 +33,9 @@ public class LoadingSceneManager : MonoBehaviour
 
     IEnumerator LoadSceneAsync()
     {
-        // Activation is held until the slider reaches 100%.
+        // With a slider, activation is held until it reaches 100%.
         AsyncOperation operation = SceneManager.LoadSceneAsync(sceneToLoad);
-        operation.allowSceneActivation = false;
+        operation.allowSceneActivation = loadingSlider == null;
 
         while (!operation.isDone)
         {

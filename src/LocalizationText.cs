@@ -14,8 +14,7 @@ public class LocalizationText : MonoBehaviour
 
     void Awake()
     {
-        // Cached once; UpdateText assumes Awake has run, which RequireComponent makes possible by
-        // guaranteeing the component exists.
+        // Cached once, before OnEnable; RequireComponent guarantees the component exists.
         _tmpComponent = GetComponent<TMP_Text>();
     }
 
@@ -40,10 +39,14 @@ public class LocalizationText : MonoBehaviour
         return EnglishText;
     }
 
+    void OnEnable()
+    {
+        // A label hidden during a language change refreshes when it is shown again.
+        UpdateText();
+    }
+
     void Start()
     {
-        // Text is set once at start; after a language change, UpdateText must be called again to
-        // refresh.
         UpdateText();
     }
 }

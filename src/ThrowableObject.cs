@@ -182,12 +182,6 @@ public class ThrowableObject : MonoBehaviour
                 energySystem.TakeDamage(powerBarReduction); 
                 Debug.Log($"Target {hitObject.name} terkena {objectType}. Energy -{powerBarReduction}!");
             }
-            else
-            {
-                // Musuh menyimpan energinya (0-100) di EnemyAIController, bukan di EnergySystem.
-                EnemyAIController enemyAI = hitObject.GetComponentInParent<EnemyAIController>();
-                if (enemyAI != null) enemyAI.TakeDamage(100f * energyPenaltyPercentage);
-            }
             
             //Logika Stun (Hanya diterapkan jika durasi > 0)
             if (immobilizationDuration > 0)

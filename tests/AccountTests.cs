@@ -113,6 +113,11 @@ public class AccountTests : GameTest
         float last = 0;
         Until(() => { last = Find("Canvas/LoadingSlider")?.GetComponent<Slider>().value ?? last; return Scene == "MainMenu"; }, 1.2f);
         Assert.True(last > 0.98f);
+
+        // A loading screen without a slider loads its scene as soon as it is ready.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Loading");
+        Get<LoadingSceneManager>("LoadingSceneManager").loadingSlider = null;
+        Until(() => Scene == "MainMenu", 0.2f);
     }
 
     // --- 3, 5: Register, panels and password field ---
@@ -223,17 +228,26 @@ public class AccountTests : GameTest
     {
         string prefs = ToMenu(out string name);
         Post("update_rewards.php", ("user_id", Scenes.Data.id_user), ("coin_reward", "250"), ("high_score_candidate", "0"));
+        Post("purchase_item.php", ("user_id", Scenes.Data.id_user), ("item_id", 1), ("currency", "coin"), ("price", 300));
 
         Harness.Launch(prefs);
         Until(() => Text("Canvas/ProgressText") == "100%", 3.2f);
         AwaitMenu(name, 0.2f);
-        Assert.Equal("750", Text("Canvas/TopBar/Coin"));
+        Assert.Equal("450", Text("Canvas/TopBar/Coin"));
+        Until(() => InventoryDataManager.Instance.HasItem(1));
 
         Do($"call {PathOf(Menu.gameObject)} MainMenuManager.OnSettingsButtonClicked");
         Do($"click {PathOf(Menu.settingsPanel)}/LogoutButton");
         Assert.Equal("Auth", Scene);
         Assert.False(PlayerPrefs.HasKey("IsLoggedIn") || PlayerPrefs.HasKey("CurrentUserID") || PlayerPrefs.HasKey("SessionToken"));
         ToAuth(prefs);
+
+        // Another player on this device gets their own (empty) inventory, not the cached one.
+        string other = Harness.NewName();
+        Register(other, other + "@mail.com", "secret1");
+        Login(other, "secret1");
+        AwaitMenu(other);
+        Until(() => !InventoryDataManager.Instance.HasItem(1));
     }
 
     // --- 8, 9: Profile sync and update ---
@@ -368,13 +382,15 @@ public class AccountTests : GameTest
     [Fact]
     public void PopupsFollowTheChosenLanguage()
     {
-        ToMenu(out string name);
+        string prefs = ToMenu(out string name);
         LanguageSelector.SetLanguageAndNotify("id");
         string invite = OpenProfile() + "/Invite";
         Do($"click {invite}/CopyButton");
         Assert.Equal("Tersalin: " + Scenes.Data.code_refferal, Text(Popup));
         Do($"call {PathOf(Menu.gameObject)} MainMenuManager.OnSettingsButtonClicked");
         Do($"click {PathOf(Menu.settingsPanel)}/LogoutButton");
+        LanguageSelector.CurrentLanguage = "en"; // a relaunch starts from the default; Auth reads the saved one
+        ToAuth(prefs);
         Login(name, "wrong12");
         Until(() => Text(Popup) == "Username/email atau kata sandi salah.");
         Do("click Canvas/FeedbackPopup/Panel/Close");

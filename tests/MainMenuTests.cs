@@ -279,6 +279,7 @@ public class MainMenuTests : GameTest
             Assert.Equal("UMUM", Text("Canvas/SettingsPanel/Tabs/TabGeneral/Label"));
             Do("click Canvas/SettingsPanel/Back");
         }
+        Assert.Equal("MENU UTAMA", Text("Canvas/MainPanel/Title")); // hidden behind Settings, refreshed when shown
         Assert.Equal("id", PlayerPrefs.GetString("CurrentLanguage"));
         Do("click Canvas/MainPanel/Inventory");
         Do("click " + Card(1, 1));

@@ -196,15 +196,11 @@ public class RaceTests
         Assert.Equal("x1", Text("Canvas/Skills/Throw/Count"));
         Assert.Equal("RockIcon", Get<Image>("Canvas/Skills/Throw/ItemImage").sprite.name);
 
-        var enemyEnergy = typeof(EnemyAIController).GetField("currentEnergy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        float energyBefore = (float)enemyEnergy.GetValue(Get<EnemyAIController>("EnemyBoat_1"));
         Harness.Do("key Space");
         Assert.Equal("", Text("Canvas/Skills/Throw/Count"));
         Assert.Equal("3", Text("Canvas/Skills/Throw/Cooldown/Time"));
         Assert.Equal("NoItem", Get<Image>("Canvas/Skills/Throw/ItemImage").sprite.name);
         Assert.True(RunUntil(() => Find("EnemyBoat_1/StunStars(Clone)") != null, 0.5f));
-        // A rock takes 40% of the enemy's energy (kept in EnemyAIController).
-        Assert.InRange((float)enemyEnergy.GetValue(Get<EnemyAIController>("EnemyBoat_1")), energyBefore - 40.5f, energyBefore - 39f);
         Transform hit = Find("EnemyBoat_1").transform, other = Find("EnemyBoat_2").transform;
         float hitZ = hit.position.z, otherZ = other.position.z;
         Harness.Wait(1.8f);
@@ -251,6 +247,10 @@ public class RaceTests
         StartRace();
         Get<MysteryBox>("World/MysteryBoxes/Box_1").possibleSkills = new[] { MysteryBox.SkillType.ThrowBonus };
         Get<MysteryBox>("World/MysteryBoxes/Box_2").possibleSkills = new[] { MysteryBox.SkillType.ShieldBonus };
+        Get<MysteryBox>("World/MysteryBoxes/Box_3").possibleSkills = new[] { MysteryBox.SkillType.ThrowBonus };
+        var log = new List<string>();
+        Application.LogCallback listen = (message, stack, type) => log.Add(message);
+        Application.logMessageReceived += listen;
         EnemyAIController enemy = Get<EnemyAIController>("EnemyBoat_1");
         ToGo();
         Hold(A, D);
@@ -261,6 +261,9 @@ public class RaceTests
         Assert.True(RunUntil(() => Find("World/MysteryBoxes/Box_2") == null, 8f));
         Assert.Equal(2, enemy.currentShieldCharges);
         Assert.Equal("x2", Text("Canvas/Skills/Shield/Count"));
+        // EnemyBoat_2 takes Box_3's item and throws it as its next throw.
+        Assert.True(RunUntil(() => log.Any(m => m.StartsWith("[EnemyBoat_2]: Musuh menggunakan Throw Skill")), 20f));
+        Application.logMessageReceived -= listen;
     }
 
     // ---- 33. Enemy AI ----

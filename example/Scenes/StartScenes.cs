@@ -35,7 +35,8 @@ public static partial class Scenes
     /// <summary>
     /// Auth: Canvas/LoginPanel (UserOrEmail, Password/ShowPassword, LoginButton, ToRegisterButton),
     /// Canvas/RegisterPanel (Username, Email, Password/ShowPassword, Terms, RegisterButton, ToLoginButton),
-    /// Canvas/LoadingPanel/LoadingText, Canvas/FeedbackPopup; AuthManager on its own root.
+    /// Canvas/LoadingPanel/LoadingText, Canvas/FeedbackPopup, Canvas/Language (reads the saved language);
+    /// AuthManager on its own root.
     /// </summary>
     static void Auth()
     {
@@ -65,6 +66,7 @@ public static partial class Scenes
         auth.loadingText = Kit.Text("LoadingText", loadingPanel.transform);
 
         FeedbackPopupUI(canvas);
+        Kit.Add<LanguageSelector>("Language", canvas);
     }
 
     /// <summary>A password field "Password" with its eye button "ShowPassword" (TogglePasswordVisibility wires itself).</summary>
