@@ -134,7 +134,7 @@ public static class Commands
         if (image != null) s += " sprite=" + (image.sprite != null ? image.sprite.name : "none");
         Selectable selectable = go.GetComponent<Selectable>();
         if (selectable != null) s += " interactable=" + selectable.interactable;
-        return s;
+        return s + " position=" + go.transform.position;
     }
 
     static System.Collections.Generic.IEnumerable<string> Paths(Transform t, string prefix)
