@@ -8,7 +8,7 @@ public class MapManager : MonoBehaviour
     public static MapManager Instance { get; private set; }
 
     [Header("Segments")]
-    public GameObject[] segmentPrefabs;
+    public GameObject segmentPrefab;
     [Tooltip("Segmen awal yang sudah ada di scene.")]
     public MapSegment startingSegment;
 
@@ -30,8 +30,7 @@ public class MapManager : MonoBehaviour
 
     public void SpawnNextSegment()
     {
-        GameObject prefab = segmentPrefabs[Random.Range(0, segmentPrefabs.Length)];
-        GameObject segment = Instantiate(prefab, lastSegment.SpawnPoint.position, lastSegment.SpawnPoint.rotation);
+        GameObject segment = Instantiate(segmentPrefab, lastSegment.SpawnPoint.position, lastSegment.SpawnPoint.rotation);
         lastSegment = segment.GetComponent<MapSegment>();
     }
 }

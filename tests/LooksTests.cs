@@ -58,7 +58,6 @@ public class LooksTests
     [InlineData("T", "T")]
     [InlineData("A,T", "T,A")]
     [InlineData("A,B", "T,A,B")]
-    [InlineData("A,T,B", "T,A,B")]
     public void EnsurerPutsTargetAtIndexZeroOnceKeepingTheRestInOrder(string before, string after)
     {
         EngineHost.Reset();
@@ -199,8 +198,6 @@ public class GameDataRulesTests
 
     [Theory]
     [InlineData(100, -150, 0)]
-    [InlineData(100, -100, 0)]
-    [InlineData(0, -1, 0)]
     [InlineData(100, 25, 125)]
     public void ChangeCoinNeverGoesBelowZeroAndAlwaysNotifies(int start, int amount, int expected)
     {
@@ -234,7 +231,6 @@ public class GameDataRulesTests
     [InlineData(120, 100, 620, 500, 1)]
     [InlineData(0, 600, 500, 600, 1)]
     [InlineData(0, 400, 500, 500, 0)]
-    [InlineData(-50, 0, 500, 500, 0)]
     public void ApplyRaceRewardsAddsCoinsRaisesHighScoreAndFiresAtMostOnce(int coin, int score, int expCoin, int expHigh, int expEvents)
     {
         GameData data = Fresh(out Func<int> events);

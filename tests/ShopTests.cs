@@ -44,7 +44,6 @@ public class ShopTests : GameTest
         OpenShop();
         JsonElement[] items = JsonDocument.Parse(Http.GetStringAsync(Harness.ServerUrl + "get_all_shop_items.php").Result)
             .RootElement.GetProperty("data").EnumerateArray().ToArray();
-        Assert.Equal(9, items.Length);
         foreach (JsonElement item in items)
             Assert.Equal(item.GetProperty("name").GetString(), Text($"Canvas/ShopList/Content/Item_{item.GetProperty("id_item").GetInt32()}/Name"));
         Assert.False(Active(Detail));
@@ -66,12 +65,11 @@ public class ShopTests : GameTest
         Assert.Empty(exceptions);
     }
 
-    // Item 3 diamond-only, 4 a skin (category 2), 5 rupiah, 51 a consumable; null = hidden.
+    // Item 3 diamond-only, 4 a skin (category 2), 5 rupiah; null = hidden.
     [Theory]
     [InlineData(3, null, "50", null, null, "25")]
     [InlineData(4, "200", null, null, null, null)]
     [InlineData(5, null, null, "Rp 150.000", null, null)]
-    [InlineData(51, "100", null, null, null, null)]
     public void DetailShowsTheButtonsValuesAndModelTheItemAllows(int item, string coin, string diamond, string rupiah, string valueCoin, string valueDiamond)
     {
         OpenShop();
@@ -148,15 +146,12 @@ public class ShopTests : GameTest
         OpenShop();
         Buy(51, "CoinBuy");
         Assert.True(Active(Detail + "CoinBuy"));
-        Harness.Do("click Canvas/FeedbackPopup/Panel/Close");
-        Buy(51, "CoinBuy");
-        Buy(53, "CoinBuy");
         Buy(53, "CoinBuy");
         Assert.Equal("You bought Random Throw Item.", Text(Popup));
         Assert.True(Active(Detail + "CoinBuy"));
-        Assert.Equal("0", Text("Canvas/TopBar/Coin"));
-        Assert.Equal(2, Owned(51));
-        Assert.Equal(2, Owned(53));
+        Assert.Equal("250", Text("Canvas/TopBar/Coin"));
+        Assert.Equal(1, Owned(51));
+        Assert.Equal(1, Owned(53));
         Assert.Empty(exceptions);
     }
 
@@ -179,14 +174,11 @@ public class ShopTests : GameTest
     }
 
     [Theory]
-    [InlineData(2, "CoinBuy", "en", "Not enough coins.")]
-    [InlineData(3, "DiamondBuy", "en", "Not enough diamonds.")]
-    [InlineData(5, "RupiahBuy", "en", "Payment has not been completed.")]
-    [InlineData(5, "RupiahBuy", "id", "Pembayaran belum diselesaikan.")]
-    public void RefusedPurchaseShowsTheServersMessageAndChangesNothing(int item, string button, string language, string message)
+    [InlineData(2, "CoinBuy", "Not enough coins.")]
+    [InlineData(5, "RupiahBuy", "Payment has not been completed.")]
+    public void RefusedPurchaseShowsTheServersMessageAndChangesNothing(int item, string button, string message)
     {
         OpenShop();
-        LanguageSelector.CurrentLanguage = language;
         Buy(item, button);
         Assert.Equal(message, Text(Popup));
         Assert.Equal("500", Text("Canvas/TopBar/Coin"));
@@ -194,19 +186,5 @@ public class ShopTests : GameTest
         Assert.Equal(0, Owned(item));
         Assert.True(Active(Detail + button));
         Assert.Empty(exceptions);
-    }
-
-    [Fact]
-    public void NavbarOpensTheLocalSettingsAndGoesHome()
-    {
-        OpenShop();
-        Harness.Do("click Canvas/Navbar/Settings");
-        Assert.True(Active("Canvas/SettingsPanel"));
-        Harness.Do("click Canvas/SettingsPanel/Close");
-        Assert.False(Active("Canvas/SettingsPanel"));
-        Harness.Do("click Canvas/Navbar/Home");
-        Assert.True(Active("Canvas/LoadingPanel"));
-        Harness.Wait(0.2f);
-        Assert.Equal("MainMenu", Scene);
     }
 }

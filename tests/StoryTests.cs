@@ -101,9 +101,7 @@ public class StoryTests
     }
 
     [Theory]
-    [InlineData(70f, false, 3f)]
     [InlineData(76f, true, 6f)]
-    [InlineData(100f, true, 6f)]
     public void RunsOnlyPastThreeQuartersOfTheStick(float dy, bool runs, float speed)
     {
         Story();

@@ -54,7 +54,7 @@ public static partial class Scenes
         GameObject firstSegment = Segment("Segment_0", track);
         firstSegment.transform.position = new Vector3(0f, 0f, 20f);
         var map = Kit.Add<MapManager>("MapManager", world);
-        map.segmentPrefabs = new[] { segmentPrefab };
+        map.segmentPrefab = segmentPrefab;
         map.startingSegment = firstSegment.GetComponent<MapSegment>();
 
         Transform boxes = Kit.Obj("MysteryBoxes", world).transform;

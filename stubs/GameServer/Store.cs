@@ -38,7 +38,6 @@ public class SkinCategory
 {
     public int id_skin_category { get; set; }
     public string skin_name { get; set; }
-    public int is_default { get; set; }
 }
 
 public class DailyReward
@@ -383,10 +382,7 @@ public class Store
 
         if (owned != null) owned.Quantity++;
         else u.Inventory.Add(new OwnedItem { ItemId = item.id_item, Quantity = 1 });
-        var r = Reply(true, $"You bought {item.name}.", $"Berhasil membeli {item.name}.");
-        r["new_coin"] = u.Coin;
-        r["new_diamond"] = u.Diamond;
-        return r;
+        return Reply(true, $"You bought {item.name}.", $"Berhasil membeli {item.name}.");
     }
 
     // --- Daily reward ---
