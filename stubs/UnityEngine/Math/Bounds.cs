@@ -29,23 +29,11 @@ namespace UnityEngine
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
 
-        public bool Contains(Vector3 p)
-        {
-            Vector3 a0 = min, a1 = max;
-            return p.x >= a0.x && p.x <= a1.x && p.y >= a0.y && p.y <= a1.y && p.z >= a0.z && p.z <= a1.z;
-        }
-
         public void Encapsulate(Vector3 point)
         {
             Vector3 a0 = min, a1 = max;
             SetMinMax(new Vector3(MathF.Min(a0.x, point.x), MathF.Min(a0.y, point.y), MathF.Min(a0.z, point.z)),
                       new Vector3(MathF.Max(a1.x, point.x), MathF.Max(a1.y, point.y), MathF.Max(a1.z, point.z)));
-        }
-
-        public void Encapsulate(Bounds b)
-        {
-            Encapsulate(b.min);
-            Encapsulate(b.max);
         }
 
         internal Vector3 ClosestPoint(Vector3 p)

@@ -20,7 +20,6 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_Clip;
         [SerializeField] private bool m_Loop;
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_Volume = 1f;
 
         [NonSerialized] private bool playing;
         [NonSerialized] private float position;
@@ -29,14 +28,12 @@ namespace UnityEngine
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 
         // True while the clip started by Play or any one-shot is still sounding.
         public bool isPlaying => playing || oneShotRemaining > 0f;
 
-        // Host side: the last clip given to PlayOneShot, its volume scale and how many one-shots ran.
+        // Host side: the last clip given to PlayOneShot and how many one-shots ran.
         public AudioClip lastOneShot { get; private set; }
-        public float lastOneShotVolume { get; private set; }
         public int oneShotCount { get; private set; }
 
         private bool CanPlay(string what)
@@ -60,9 +57,7 @@ namespace UnityEngine
             oneShotRemaining = 0f;
         }
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip == null)
             {
@@ -71,7 +66,6 @@ namespace UnityEngine
             }
             if (!CanPlay("play")) return;
             lastOneShot = clip;
-            lastOneShotVolume = volumeScale;
             oneShotCount++;
             oneShotRemaining = Mathf.Max(oneShotRemaining, clip.length);
         }

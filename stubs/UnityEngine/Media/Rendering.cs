@@ -49,9 +49,6 @@ namespace UnityEngine
             m_Textures.AddRange(source.m_Textures);
         }
 
-        // Without a shader, a material has the texture properties that have been set on it.
-        public bool HasProperty(string name) => m_TextureNames.Contains(name);
-
         public Texture GetTexture(string name)
         {
             int i = m_TextureNames.IndexOf(name);
@@ -135,17 +132,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] private float[] m_LayerCullDistances = new float[32];
-
-        // The first enabled camera on an active object tagged MainCamera, or null.
-        public static Camera main
-        {
-            get
-            {
-                foreach (var cam in FindObjectsOfType<Camera>())
-                    if (cam.enabled && cam.CompareTag("MainCamera")) return cam;
-                return null;
-            }
-        }
 
         // One distance per layer (0 = the far clip plane); read and assigned as a whole copy.
         public float[] layerCullDistances

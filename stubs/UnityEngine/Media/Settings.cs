@@ -4,56 +4,33 @@ namespace UnityEngine
 {
     public enum ShadowResolution { Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
 
     public static class QualitySettings
     {
-        private sealed class Level
-        {
-            public string name;
-            public int antiAliasing;
-            public ShadowResolution shadowResolution;
-            public int textureMipmapLimit;
-        }
-
-        private static Level[] levels;
+        // The level names the example's quality dropdown lists; the index is into these.
+        private static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         private static int current;
 
         static QualitySettings() => ResetToDefaults();
 
-        // Host side: back to the six default levels with the last one (Ultra) active.
+        // Host side: back to the last level (Ultra) and the settings the game reads at its first start.
         public static void ResetToDefaults()
         {
-            levels = new[]
-            {
-                new Level { name = "Very Low", antiAliasing = 0, shadowResolution = ShadowResolution.Low, textureMipmapLimit = 1 },
-                new Level { name = "Low", antiAliasing = 0, shadowResolution = ShadowResolution.Low, textureMipmapLimit = 0 },
-                new Level { name = "Medium", antiAliasing = 0, shadowResolution = ShadowResolution.Low, textureMipmapLimit = 0 },
-                new Level { name = "High", antiAliasing = 2, shadowResolution = ShadowResolution.Medium, textureMipmapLimit = 0 },
-                new Level { name = "Very High", antiAliasing = 4, shadowResolution = ShadowResolution.High, textureMipmapLimit = 0 },
-                new Level { name = "Ultra", antiAliasing = 4, shadowResolution = ShadowResolution.High, textureMipmapLimit = 0 },
-            };
-            current = levels.Length - 1;
+            current = levelNames.Length - 1;
+            antiAliasing = 4;
+            shadowResolution = ShadowResolution.High;
+            globalTextureMipmapLimit = 0;
         }
 
-        public static string[] names
-        {
-            get
-            {
-                var result = new string[levels.Length];
-                for (int i = 0; i < levels.Length; i++) result[i] = levels[i].name;
-                return result;
-            }
-        }
+        public static string[] names => (string[])levelNames.Clone();
 
         public static int GetQualityLevel() => current;
 
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
-
-        // Switching level brings in that level's settings; changes made below belong to the active level.
+        // Only the index changes; the settings below are kept as last set, not per level.
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
-            if (index < 0 || index >= levels.Length)
+            if (index < 0 || index >= levelNames.Length)
             {
                 Debug.LogWarning($"Quality level {index} does not exist.");
                 return;
@@ -61,23 +38,9 @@ namespace UnityEngine
             current = index;
         }
 
-        public static int antiAliasing
-        {
-            get => levels[current].antiAliasing;
-            set => levels[current].antiAliasing = value;
-        }
-
-        public static ShadowResolution shadowResolution
-        {
-            get => levels[current].shadowResolution;
-            set => levels[current].shadowResolution = value;
-        }
-
-        public static int globalTextureMipmapLimit
-        {
-            get => levels[current].textureMipmapLimit;
-            set => levels[current].textureMipmapLimit = value;
-        }
+        public static int antiAliasing { get; set; }
+        public static ShadowResolution shadowResolution { get; set; }
+        public static int globalTextureMipmapLimit { get; set; }
     }
 
     public static class Gizmos
@@ -85,7 +48,6 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
 
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public static class Cursor

@@ -21,7 +21,6 @@ namespace UnityEngine.Video
 
         [SerializeField] private VideoClip m_Clip;
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private bool m_Looping;
 
         [NonSerialized] private bool playing;
         [NonSerialized] private double position;
@@ -35,14 +34,7 @@ namespace UnityEngine.Video
         }
 
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public bool isLooping { get => m_Looping; set => m_Looping = value; }
         public bool isPlaying => playing;
-
-        public double time
-        {
-            get => position;
-            set => position = Math.Max(0.0, value);
-        }
 
         public void Play()
         {
@@ -76,8 +68,8 @@ namespace UnityEngine.Video
             position += Time.deltaTime;
             double length = m_Clip.length;
             if (position < length) return;
-            if (m_Looping && length > 0) position %= length;
-            else { playing = false; position = 0; }
+            playing = false;
+            position = 0;
             loopPointReached?.Invoke(this);
         }
     }

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
     public class CharacterController : Collider
     {
         [SerializeField] internal Vector3 m_Center = new Vector3(0f, 0f, 0f);
@@ -17,11 +14,7 @@ namespace UnityEngine
         const float Eps = 1e-4f;      // overlap tolerance, so resting contacts do not block sideways moves
         const float Contact = 1e-3f;  // how close the floor must be to count as standing on it
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
         public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
         // The capsule stays upright whatever the rotation: radius scales with the larger of X/Z, height with Y.
         internal override Bounds ComputeBounds()
@@ -36,11 +29,10 @@ namespace UnityEngine
         // A downward move lands on the highest top it reaches (lifting the capsule out of a floor it sank
         // into, up to its centre) and sets isGrounded; a move with no vertical part is grounded when the
         // capsule rests on a top.
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             isGrounded = false;
-            collisionFlags = CollisionFlags.None;
-            if (!m_Enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            if (!m_Enabled || !gameObject.activeInHierarchy) return;
 
             var blockers = new List<Bounds>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
@@ -52,7 +44,7 @@ namespace UnityEngine
             float[] mx = { start.max.x, start.max.y, start.max.z };
             float[] want = { motion.x, motion.y, motion.z };
             float[] done = new float[3];
-            CollisionFlags flags = CollisionFlags.None;
+            bool grounded = false;
 
             foreach (int a in new[] { 0, 2, 1 })
             {
@@ -90,12 +82,12 @@ namespace UnityEngine
                 mn[a] += step;
                 mx[a] += step;
                 done[a] = step;
-                if (hit) flags |= a != 1 ? CollisionFlags.Sides : want[1] < 0f ? CollisionFlags.Below : CollisionFlags.Above;
+                if (hit && a == 1 && want[1] < 0f) grounded = true;
             }
 
             transform.position += new Vector3(done[0], done[1], done[2]);
 
-            if (want[1] == 0f && (flags & CollisionFlags.Below) == 0)
+            if (want[1] == 0f && !grounded)
             {
                 foreach (Bounds o in blockers)
                 {
@@ -103,15 +95,13 @@ namespace UnityEngine
                     float[] omx = { o.max.x, o.max.y, o.max.z };
                     if (OverlapsAcross(1, mn, mx, omn, omx) && MathF.Abs(omx[1] - mn[1]) <= Contact)
                     {
-                        flags |= CollisionFlags.Below;
+                        grounded = true;
                         break;
                     }
                 }
             }
 
-            collisionFlags = flags;
-            isGrounded = (flags & CollisionFlags.Below) != 0;
-            return flags;
+            isGrounded = grounded;
         }
 
         // Whether two boxes overlap (by more than Eps) on the two axes other than a.

@@ -31,24 +31,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= names.Length) return "";
-            lock (names) return names[layer] ?? "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
-
         // Host side: names a layer (0..31) as the project's Tags and Layers settings would; null or "" clears it.
         public static void SetLayerName(int layer, string layerName)
         {

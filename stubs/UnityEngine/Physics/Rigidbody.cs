@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Impulse = 1 }
 
     public class Rigidbody : Component
     {
@@ -21,18 +21,13 @@ namespace UnityEngine
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
 
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-
         // Forces on a kinematic body are ignored, as in Unity; the velocity changes at the next step.
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (m_IsKinematic) return;
             switch (mode)
             {
-                case ForceMode.Force: m_PendingVelocityChange += force / m_Mass * Time.deltaTime; break;
-                case ForceMode.Acceleration: m_PendingVelocityChange += force * Time.deltaTime; break;
                 case ForceMode.Impulse: m_PendingVelocityChange += force / m_Mass; break;
-                case ForceMode.VelocityChange: m_PendingVelocityChange += force; break;
             }
         }
     }
@@ -40,13 +35,11 @@ namespace UnityEngine
     // What one side of a collision learns about the other side.
     public class Collision
     {
-        public Collider collider { get; }
         public GameObject gameObject { get; }
         public Transform transform { get; }
 
         internal Collision(Collider other)
         {
-            collider = other;
             gameObject = other.gameObject;
             Rigidbody body = other.attachedRigidbody;
             transform = body != null ? body.transform : other.transform;

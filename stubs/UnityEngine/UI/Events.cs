@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> _calls;
 
         public void AddListener(UnityAction call) => (_calls ??= new List<UnityAction>()).Add(call);
-        public void RemoveListener(UnityAction call) => _calls?.Remove(call);
         public void RemoveAllListeners() => _calls?.Clear();
 
         public void Invoke()
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> _calls;
 
         public void AddListener(UnityAction<T0> call) => (_calls ??= new List<UnityAction<T0>>()).Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _calls?.Remove(call);
         public void RemoveAllListeners() => _calls?.Clear();
 
         public void Invoke(T0 arg0)

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
         [SerializeField] private Color _color = Color.white;
 
         public virtual Color color { get => _color; set => _color = value; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }

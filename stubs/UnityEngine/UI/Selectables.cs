@@ -42,44 +42,27 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
-
         [SerializeField] private float _minValue = 0f;
         [SerializeField] private float _maxValue = 1f;
         [SerializeField] private float _value = 0f;
-        [SerializeField] private SliderEvent _onValueChanged = new SliderEvent();
 
         public float minValue { get => _minValue; set { if (_minValue == value) return; _minValue = value; Set(_value); } }
         public float maxValue { get => _maxValue; set { if (_maxValue == value) return; _maxValue = value; Set(_value); } }
         public float value { get => _value; set => Set(value); }
-        public SliderEvent onValueChanged { get => _onValueChanged; set => _onValueChanged = value; }
 
         private void Set(float input)
         {
             float lo = Math.Min(_minValue, _maxValue), hi = Math.Max(_minValue, _maxValue);
             float v = input < lo ? lo : input > hi ? hi : input;
-            if (v == _value) return;
             _value = v;
-            _onValueChanged?.Invoke(v);
         }
     }
 
     public class Toggle : Selectable
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
         [SerializeField] private bool _isOn = true;
 
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn { get => _isOn; set => Set(value); }
-
-        private void Set(bool v)
-        {
-            if (_isOn == v) return;
-            _isOn = v;
-            onValueChanged?.Invoke(v);
-        }
+        public bool isOn { get => _isOn; set => _isOn = value; }
 
         internal override bool TakesClicks => true;
         internal override void HostClick() => isOn = !isOn;

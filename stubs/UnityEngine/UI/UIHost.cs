@@ -26,7 +26,7 @@ namespace UnityEngine.UI
 
         public static void PointerDown(GameObject go, Vector2 position)
         {
-            var data = new PointerEventData { position = position, pressPosition = position, delta = Vector2.zero };
+            var data = new PointerEventData { position = position };
             if (go != null) pointers[go] = data;
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
         }
@@ -34,7 +34,6 @@ namespace UnityEngine.UI
         public static void Drag(GameObject go, Vector2 position)
         {
             PointerEventData data = Pointer(go, position);
-            data.delta = position - data.position;
             data.position = position;
             Send<IDragHandler>(go, h => h.OnDrag(data));
         }
@@ -42,7 +41,6 @@ namespace UnityEngine.UI
         public static void PointerUp(GameObject go, Vector2 position)
         {
             PointerEventData data = Pointer(go, position);
-            data.delta = position - data.position;
             data.position = position;
             if (go != null) pointers.Remove(go);
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
@@ -51,7 +49,7 @@ namespace UnityEngine.UI
         private static PointerEventData Pointer(GameObject go, Vector2 position)
         {
             if (go != null && pointers.TryGetValue(go, out PointerEventData data)) return data;
-            return new PointerEventData { position = position, pressPosition = position, delta = Vector2.zero };
+            return new PointerEventData { position = position };
         }
 
         // Events reach active objects only, and of those only components that are not disabled behaviours.
