@@ -11,12 +11,9 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         volatile byte[] received;
-        Encoding encoding;
 
         protected DownloadHandler() { }
 
-        public bool isDone { get; internal set; }
-        public byte[] data => GetData();
         public string text => GetText();
 
         protected virtual byte[] GetData() => received;
@@ -25,22 +22,13 @@ namespace UnityEngine.Networking
         {
             byte[] bytes = GetData();
             if (bytes == null) return "";
-            Encoding enc = encoding ?? Encoding.UTF8;
-            byte[] preamble = enc.GetPreamble();
-            int skip = preamble.Length > 0 && bytes.AsSpan().StartsWith(preamble) ? preamble.Length : 0;
-            return enc.GetString(bytes, skip, bytes.Length - skip);
+            return Encoding.UTF8.GetString(bytes);
         }
 
         // Called by UnityWebRequest with the whole body once the response is read.
-        internal void Complete(byte[] body, string charset)
+        internal void Complete(byte[] body)
         {
-            encoding = null;
-            if (!string.IsNullOrEmpty(charset))
-            {
-                try { encoding = Encoding.GetEncoding(charset.Trim('"')); } catch (ArgumentException) { }
-            }
             received = body;
-            isDone = true;
         }
 
         public virtual void Dispose() { }
@@ -57,9 +45,7 @@ namespace UnityEngine.Networking
 
         protected UploadHandler() { }
 
-        public byte[] data => payload;
         public string contentType { get; set; }
-        public float progress { get; internal set; }
 
         public virtual void Dispose() { }
     }

@@ -48,9 +48,7 @@ namespace UnityEngine
             }
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             Type type = obj.GetType();
@@ -59,8 +57,6 @@ namespace UnityEngine
             var buffer = new ArrayBufferWriter<byte>();
             var options = new JsonWriterOptions
             {
-                Indented = prettyPrint,
-                IndentSize = 4,
                 Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
                 SkipValidation = true,
             };
@@ -154,9 +150,6 @@ namespace UnityEngine
                 switch (e.ValueKind)
                 {
                     case JsonValueKind.String: value = e.GetString(); return true;
-                    case JsonValueKind.Number: value = e.GetRawText(); return true;
-                    case JsonValueKind.True: value = "true"; return true;
-                    case JsonValueKind.False: value = "false"; return true;
                     case JsonValueKind.Null: value = ""; return true; // Unity's serializer holds no null strings
                     default: return false;
                 }
@@ -167,10 +160,6 @@ namespace UnityEngine
                 {
                     case JsonValueKind.True: value = true; return true;
                     case JsonValueKind.False: value = false; return true;
-                    case JsonValueKind.Number: value = e.TryGetDouble(out double d) && d != 0; return true;
-                    case JsonValueKind.String:
-                        if (bool.TryParse(e.GetString().Trim(), out bool b)) { value = b; return true; }
-                        return false;
                     default: return false;
                 }
             }
@@ -244,16 +233,6 @@ namespace UnityEngine
                 if (e.TryGetDouble(out double d) && Math.Abs(d) < 7.9e28) { m = (decimal)d; return true; }
                 return false;
             }
-            if (e.ValueKind == JsonValueKind.String)
-            {
-                string s = e.GetString().Trim();
-                if (decimal.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out m)) return true;
-                if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) && Math.Abs(d) < 7.9e28)
-                { m = (decimal)d; return true; }
-                return false;
-            }
-            if (e.ValueKind == JsonValueKind.True) { m = 1; return true; }
-            if (e.ValueKind == JsonValueKind.False) { m = 0; return true; }
             return false;
         }
 
@@ -272,10 +251,6 @@ namespace UnityEngine
             switch (e.ValueKind)
             {
                 case JsonValueKind.Number: return e.TryGetDouble(out d);
-                case JsonValueKind.String:
-                    return double.TryParse(e.GetString().Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out d);
-                case JsonValueKind.True: d = 1; return true;
-                case JsonValueKind.False: d = 0; return true;
                 default: return false;
             }
         }
@@ -311,7 +286,6 @@ namespace UnityEngine
                 return;
             }
             if (t.IsEnum) { v = Convert.ChangeType(v, Enum.GetUnderlyingType(t), CultureInfo.InvariantCulture); t = v.GetType(); }
-            if (t == typeof(ulong)) { w.WriteNumberValue((ulong)v); return; }
             if (IsNumeric(t)) { w.WriteNumberValue(Convert.ToInt64(v, CultureInfo.InvariantCulture)); return; }
             if (t.IsArray || IsList(t))
             {

@@ -2,7 +2,6 @@
 // whose path the host sets, so a later launch of the process reads the earlier one's values.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -24,13 +23,10 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
 
@@ -42,11 +38,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             lock (gate) { if (values.Remove(key ?? "")) Persist(); }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (gate) { values.Clear(); Persist(); }
         }
 
         public static void Save()
@@ -76,14 +67,6 @@ namespace UnityEngine
                 if (root.TryGetProperty("int", out JsonElement ints))
                     foreach (JsonProperty p in ints.EnumerateObject())
                         if (p.Value.TryGetInt32(out int i)) result[p.Name] = i;
-                if (root.TryGetProperty("float", out JsonElement floats))
-                    foreach (JsonProperty p in floats.EnumerateObject())
-                    {
-                        if (p.Value.ValueKind == JsonValueKind.Number) result[p.Name] = p.Value.GetSingle();
-                        else if (p.Value.ValueKind == JsonValueKind.String
-                                 && float.TryParse(p.Value.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
-                            result[p.Name] = f;
-                    }
                 if (root.TryGetProperty("string", out JsonElement strings))
                     foreach (JsonProperty p in strings.EnumerateObject())
                         if (p.Value.ValueKind == JsonValueKind.String) result[p.Name] = p.Value.GetString();
@@ -107,11 +90,6 @@ namespace UnityEngine
                 {
                     w.WriteStartObject();
                     WriteGroup<int>(w, "int", (k, v) => w.WriteNumber(k, v));
-                    WriteGroup<float>(w, "float", (k, v) =>
-                    {
-                        if (float.IsFinite(v)) w.WriteNumber(k, v);
-                        else w.WriteString(k, v.ToString(CultureInfo.InvariantCulture));
-                    });
                     WriteGroup<string>(w, "string", (k, v) => w.WriteString(k, v));
                     w.WriteEndObject();
                 }

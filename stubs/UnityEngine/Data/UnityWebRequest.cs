@@ -12,12 +12,11 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler
         {
@@ -41,7 +40,6 @@ namespace UnityEngine.Networking
         volatile bool done, aborted;
         volatile int resultValue;
         volatile string errorValue;
-        long responseCodeValue;
         CancellationTokenSource cancel;
 
         public UnityWebRequest(string url, string method)
@@ -64,16 +62,13 @@ namespace UnityEngine.Networking
         }
 
         public string url { get => urlValue; set { CheckNotSent(); urlValue = value; } }
-        public string method { get => methodValue; set { CheckNotSent(); methodValue = string.IsNullOrEmpty(value) ? "GET" : value; } }
         // Seconds; 0 means no timeout.
         public int timeout { get => timeoutValue; set { CheckNotSent(); timeoutValue = Math.Max(0, value); } }
         public UploadHandler uploadHandler { get => upload; set { CheckNotSent(); upload = value; } }
         public DownloadHandler downloadHandler { get => download; set { CheckNotSent(); download = value; } }
 
-        public bool isDone => done;
         public Result result => (Result)resultValue;
         public string error => errorValue;
-        public long responseCode => Interlocked.Read(ref responseCodeValue);
 
         public void SetRequestHeader(string name, string value)
         {
@@ -88,7 +83,7 @@ namespace UnityEngine.Networking
             if (disposed) throw new ObjectDisposedException(nameof(UnityWebRequest));
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent; it cannot be sent again.");
             sent = true;
-            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            var operation = new UnityWebRequestAsyncOperation();
             Interlocked.Increment(ref pendingRequests);
 
             HttpRequestMessage message;
@@ -129,7 +124,6 @@ namespace UnityEngine.Networking
             return message;
         }
 
-        // A URL without a scheme is taken as http://, as Unity does.
         static bool TryMakeUri(string text, out Uri uri)
         {
             uri = null;
@@ -137,8 +131,8 @@ namespace UnityEngine.Networking
             text = text.Trim();
             if (Uri.TryCreate(text, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                 return true;
-            if (text.Contains("://")) { uri = null; return false; }
-            return Uri.TryCreate("http://" + text, UriKind.Absolute, out uri);
+            uri = null;
+            return false;
         }
 
         async Task RunAsync(HttpRequestMessage message, UnityWebRequestAsyncOperation operation, CancellationTokenSource cts)
@@ -152,8 +146,7 @@ namespace UnityEngine.Networking
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync(cts.Token).ConfigureAwait(false);
                     int code = (int)response.StatusCode;
-                    Interlocked.Exchange(ref responseCodeValue, code);
-                    download?.Complete(body, response.Content.Headers.ContentType?.CharSet);
+                    download?.Complete(body);
                     if (code >= 200 && code < 300) { outcome = Result.Success; errorText = null; }
                     else
                     {
