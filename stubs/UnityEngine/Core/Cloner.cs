@@ -11,19 +11,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            if (original is not GameObject && original is not Component)
-            {
-                var copy = (Object)EngineCore.New(original.GetType());
-                map[original] = copy;
-                CopyFields(original, copy, map, 0);
-                copy.m_Name = original.m_Name + "(Clone)";
-                if (copy is ScriptableObject) ScriptableObject.SendCreated(copy);
-                return copy;
-            }
             GameObject src = original as GameObject ?? ((Component)original).m_GameObject;
             GameObject root;
             EngineCore.deferDepth++;
@@ -33,7 +24,7 @@ namespace UnityEngine
                 foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map))
                     if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, 0);
                 root.m_Name = src.m_Name + "(Clone)";
-                if (parent != null) root.m_Transform.SetParent(parent, worldStays);
+                if (parent != null) root.m_Transform.SetParent(parent, false);
                 if (position.HasValue) root.m_Transform.position = position.Value;
                 if (rotation.HasValue) root.m_Transform.rotation = rotation.Value;
             }

@@ -10,11 +10,8 @@ namespace UnityEngine
         static readonly object s_Lock = new object();
 
         public static void Log(object message) => Write(LogType.Log, Text(message), "");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(LogType.Warning, Text(message), "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, Text(message), Environment.StackTrace);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
         public static void LogException(Exception exception, Object context) => LogException(exception);
@@ -48,9 +45,6 @@ namespace UnityEngine
 
         // Project Settings > Player > Version; the host may set it.
         public static string version { get; set; } = "1.0";
-        public static bool isPlaying => true;
-        public static void Quit() { }
-        public static void Quit(int exitCode) { }
 
         internal static void Raise(string condition, string stackTrace, LogType type)
         {

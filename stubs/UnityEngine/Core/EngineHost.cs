@@ -52,9 +52,6 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) => Input.Press(key);
         public static void ReleaseKey(KeyCode key) => Input.Release(key);
-        public static void PressMouse(int button = 0) => Input.Press(KeyCode.Mouse0 + button);
-        public static void ReleaseMouse(int button = 0) => Input.Release(KeyCode.Mouse0 + button);
-        public static void MoveMouse(float dx, float dy) => Input.Move(dx, dy);
 
         // Root objects of the scene (DontDestroyOnLoad ones included) that are active.
         public static GameObject[] Roots

@@ -12,18 +12,11 @@ namespace UnityEngine
         internal string m_Tag = "Untagged";
         internal int m_Layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             m_Name = name ?? "";
             EngineCore.gameObjects.Add(this);
             m_Transform = (Transform)EngineCore.Construct(typeof(Transform), this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform => m_Transform;
@@ -140,14 +133,8 @@ namespace UnityEngine
                 if (m_Transform.GetType() == typeof(Transform)) return ReplaceTransform(type);
                 return null;
             }
-            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
-            {
-                Debug.LogError($"Can't add component '{type.Name}' to {m_Name} because it already exists.");
-                return null;
-            }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component comp = EngineCore.Construct(type, this);
             EngineCore.SyncComponent(comp);
             return comp;

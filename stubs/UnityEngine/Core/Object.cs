@@ -41,15 +41,13 @@ namespace UnityEngine
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public static T Instantiate<T>(T original) where T : Object
-            => (T)Cloner.Instantiate(original, null, false, null, null);
+            => (T)Cloner.Instantiate(original, null, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
+            => (T)Cloner.Instantiate(original, parent, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Instantiate(original, null, false, position, rotation);
+            => (T)Cloner.Instantiate(original, null, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, false, position, rotation);
+            => (T)Cloner.Instantiate(original, parent, position, rotation);
 
         // Takes effect at the end of the frame, or once t seconds of game time have passed.
         public static void Destroy(Object obj) => Destroy(obj, 0f);

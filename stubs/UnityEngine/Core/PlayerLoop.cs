@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): object registries, lifecycle messages, destruction and
 // the player loop frame.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
@@ -242,7 +241,7 @@ namespace UnityEngine
                 {
                     if (c.m_Destroyed || !c.m_EnabledCalled || c.m_Started) continue;
                     c.m_Started = true;
-                    if (Invoke(c, For(c.GetType()).Start) is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
+                    Invoke(c, For(c.GetType()).Start);
                 }
                 try { Physics.Simulate(Time.deltaTime); }
                 catch (Exception e) { Debug.LogException(e); }

@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
         readonly string m_Name;
         internal Scene(string name) { m_Name = name; }
         public string name => m_Name ?? "";
-        public bool isLoaded => true;
-        public bool IsValid() => true;
     }
 
     public static class SceneManager
