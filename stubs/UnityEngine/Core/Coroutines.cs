@@ -84,7 +84,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, co.m_Owner);
+                    Debug.LogException(e);
                     Stop(co);
                     ResumeWaiters(co);
                     return;

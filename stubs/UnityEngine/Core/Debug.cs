@@ -14,7 +14,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, Text(message), Environment.StackTrace);
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         static string Text(object message) => message?.ToString() ?? "Null";
 

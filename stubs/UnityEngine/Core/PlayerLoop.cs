@@ -104,7 +104,7 @@ namespace UnityEngine
         {
             if (m == null) return null;
             try { return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null); }
-            catch (Exception e) { Debug.LogException(e, target); return null; }
+            catch (Exception e) { Debug.LogException(e); return null; }
         }
 
         // ---- activation: Awake once when first active, OnEnable/OnDisable following enabled && activeInHierarchy ----
