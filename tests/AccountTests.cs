@@ -128,12 +128,8 @@ public class AccountTests : GameTest
     public void RegisterRefusesLocallyWithoutSending(bool terms, string blank, string message)
     {
         ToAuth();
-        var log = new List<string>();
-        Application.LogCallback listen = (m, s, t) => log.Add(m);
-        Application.logMessageReceived += listen;
         string name = Harness.NewName();
-        Register(blank == "Username" ? "" : name, blank == "Email" ? "" : name + "@mail.com", blank == "Password" ? "" : "secret1", terms);
-        Application.logMessageReceived -= listen;
+        List<string> log = Logs(() => Register(blank == "Username" ? "" : name, blank == "Email" ? "" : name + "@mail.com", blank == "Password" ? "" : "secret1", terms));
         Assert.Equal(message, Text(Popup));
         Assert.DoesNotContain(log, m => m.Contains("REGISTER DEBUG"));
         Assert.True(Active("Canvas/RegisterPanel"));

@@ -121,6 +121,16 @@ public static class Harness
 
     /// <summary>RunUntil, asserting that the condition came to hold.</summary>
     public static void Until(Func<bool> done, float seconds = 5f) => Assert.True(RunUntil(done, seconds));
+
+    /// <summary>The messages logged while <paramref name="act"/> runs, each as "LogType: text".</summary>
+    public static List<string> Logs(Action act)
+    {
+        var logs = new List<string>();
+        Application.LogCallback h = (text, _, type) => logs.Add(type + ": " + text);
+        Application.logMessageReceived += h;
+        try { act(); } finally { Application.logMessageReceived -= h; }
+        return logs;
+    }
 }
 
 /// <summary>

@@ -9,15 +9,6 @@ using static Harness;
 /// <summary>Job 40 (issue 11): the looks parts as GamePlay carries them, and their rules.</summary>
 public class LooksTests
 {
-    static List<string> Logs(Action act)
-    {
-        var logs = new List<string>();
-        Application.LogCallback h = (text, _, type) => logs.Add(type + ": " + text);
-        Application.logMessageReceived += h;
-        try { act(); } finally { Application.logMessageReceived -= h; }
-        return logs;
-    }
-
     static Texture Tex(Renderer r, int slot, string property) => r.sharedMaterials[slot].GetTexture(property);
 
     [Fact]
@@ -285,11 +276,7 @@ public class GameDataRulesTests
         Assert.Empty(inv.GetItemsByCategory(1));
         Assert.Equal(keptKey, PlayerPrefs.HasKey("UserInventoryDataCache"));
 
-        List<string> errors = new List<string>();
-        Application.LogCallback h = (text, _, type) => { if (type == LogType.Error) errors.Add(text); };
-        Application.logMessageReceived += h;
-        inv.StartFetchInventory(true);                               // still DEFAULT_ID: refused
-        Application.logMessageReceived -= h;
-        Assert.Contains(errors, e => e.Contains("DEFAULT_ID"));
+        List<string> logs = Logs(() => inv.StartFetchInventory(true)); // still DEFAULT_ID: refused
+        Assert.Contains(logs, e => e.StartsWith("Error: ") && e.Contains("DEFAULT_ID"));
     }
 }

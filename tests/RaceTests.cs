@@ -168,16 +168,12 @@ public class RaceTests
         Assert.NotNull(Find("PlayerBoat/ShieldVisual(Clone)"));
         // The enemies throw 12 s after the scene starts; the raised shield destroys both throws.
         bool thrown = false, warned = false;
-        var log = new List<string>();
-        Application.LogCallback listen = (message, stack, type) => log.Add(message);
-        Application.logMessageReceived += listen;
-        RunUntil(() =>
+        List<string> log = Logs(() => RunUntil(() =>
         {
             thrown |= GameObject.FindGameObjectsWithTag("Throwable").Length > 0;
             warned |= Find("Canvas/EnemyIsComing(Clone)") != null;
             return false;
-        }, 2.5f);
-        Application.logMessageReceived -= listen;
+        }, 2.5f));
         Assert.True(thrown && warned);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Throwable"));
         Assert.Equal(2, log.Count(m => m.EndsWith("dihancurkan setelah menabrak Shield Visual MUSUH!")));
@@ -248,9 +244,6 @@ public class RaceTests
         Get<MysteryBox>("World/MysteryBoxes/Box_1").possibleSkills = new[] { MysteryBox.SkillType.ThrowBonus };
         Get<MysteryBox>("World/MysteryBoxes/Box_2").possibleSkills = new[] { MysteryBox.SkillType.ShieldBonus };
         Get<MysteryBox>("World/MysteryBoxes/Box_3").possibleSkills = new[] { MysteryBox.SkillType.ThrowBonus };
-        var log = new List<string>();
-        Application.LogCallback listen = (message, stack, type) => log.Add(message);
-        Application.logMessageReceived += listen;
         EnemyAIController enemy = Get<EnemyAIController>("EnemyBoat_1");
         ToGo();
         Hold(A, D);
@@ -262,8 +255,7 @@ public class RaceTests
         Assert.Equal(2, enemy.currentShieldCharges);
         Assert.Equal("x2", Text("Canvas/Skills/Shield/Count"));
         // EnemyBoat_2 takes Box_3's item and throws it as its next throw.
-        Assert.True(RunUntil(() => log.Any(m => m.StartsWith("[EnemyBoat_2]: Musuh menggunakan Throw Skill")), 20f));
-        Application.logMessageReceived -= listen;
+        Assert.Contains(Logs(() => Harness.Wait(20f)), m => m.StartsWith("Log: [EnemyBoat_2]: Musuh menggunakan Throw Skill"));
     }
 
     // ---- 33. Enemy AI ----
