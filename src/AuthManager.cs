@@ -199,6 +199,8 @@ public class AuthManager : MonoBehaviour
                 try
                 {
                     AuthResponse response = JsonUtility.FromJson<AuthResponse>(jsonResponse);
+                    // An empty body parses to null and is reported as invalid data.
+                    if (response == null) throw new System.ArgumentException("Empty response.");
                     
                     if (response.success)
                     {
@@ -268,6 +270,8 @@ public class AuthManager : MonoBehaviour
                 try
                 {
                     AuthResponse response = JsonUtility.FromJson<AuthResponse>(jsonResponse);
+                    // An empty body parses to null and is reported as invalid data.
+                    if (response == null) throw new System.ArgumentException("Empty response.");
 
                     // Both checks are needed: a reply marked as success but missing an id is
                     // handled as a failed login.

@@ -51,6 +51,11 @@ public class BatchRandomTextureSync : MonoBehaviour
         }
 
         GameObject referenceObject = targetObjects[0];
+        if (referenceObject == null)
+        {
+            Debug.LogError("[BatchRandomizer] Objek referensi pertama kosong. Tidak bisa memodifikasi material.");
+            return;
+        }
         Renderer referenceRenderer = referenceObject.GetComponent<Renderer>();
         if (referenceRenderer == null)
         {
@@ -89,8 +94,8 @@ public class BatchRandomTextureSync : MonoBehaviour
             int materialIndex = -1;
             for (int i = 0; i < modifiedMaterials.Length; i++)
             {
-                // Menggunakan StartsWith untuk menangani nama material yang memiliki sufiks " (Instance)"
-                if (modifiedMaterials[i].name.StartsWith(config.targetMaterialName))
+                // Nama harus persis sama, dengan atau tanpa sufiks " (Instance)"
+                if (modifiedMaterials[i].name == config.targetMaterialName || modifiedMaterials[i].name == config.targetMaterialName + " (Instance)")
                 {
                     materialIndex = i;
                     break;
@@ -101,7 +106,7 @@ public class BatchRandomTextureSync : MonoBehaviour
             {
                 // Modifikasi material di dalam array
                 modifiedMaterials[materialIndex].SetTexture(config.texturePropertyName, selectedTexture);
-                Debug.Log($"[Random] Material '{config.targetMaterialName}' di objek {referenceObject.name} disetel ke {selectedTexture.name}.");
+                Debug.Log($"[Random] Material '{config.targetMaterialName}' di objek {referenceObject.name} disetel ke {(selectedTexture != null ? selectedTexture.name : "None")}.");
             }
             else
             {

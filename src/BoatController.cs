@@ -368,8 +368,8 @@ public class BoatController : MonoBehaviour
         // overwritten each frame.
         forwardMovement.y = rb.velocity.y;
         // Setting velocity directly every frame also overrides the collision impulse on the next
-        // LateUpdate while a direction is held.
-        rb.velocity = forwardMovement;
+        // LateUpdate while a direction is held; with no direction held the boat drifts.
+        if (combinedInputMagnitude > 0f) rb.velocity = forwardMovement;
     }
 
     void SetAnimationConditions()

@@ -79,7 +79,10 @@ public class CameraFollow : MonoBehaviour
         transform.position = smoothedPosition;
 
         // 4. Logika rotasi (Selalu LookAt target agar kamera menghadap ke player)
-        Quaternion desiredRotation = Quaternion.LookRotation(target.position - transform.position);
+        Vector3 lookDirection = target.position - transform.position;
+        // Looking almost straight down, world up gives no stable yaw, so the camera keeps its own up.
+        Vector3 upHint = Mathf.Abs(lookDirection.normalized.y) > 0.99f ? transform.rotation * Vector3.up : Vector3.up;
+        Quaternion desiredRotation = Quaternion.LookRotation(lookDirection, upHint);
         
         // Terapkan rotasi yang sudah dihaluskan
         transform.rotation = Quaternion.Slerp(

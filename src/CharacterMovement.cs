@@ -99,9 +99,11 @@ public class CharacterMovement : MonoBehaviour
             moveDir = Quaternion.Euler(0f, targetAngle, 0f) * Vector3.forward;
 
             // Gerakkan karakter pake kecepatan yang sesuai
+            // Grounded is read before this move: a move with no downward part does not touch the ground.
+            bool grounded = controller.isGrounded;
             controller.Move(moveDir.normalized * currentSpeed * Time.deltaTime);
 
-            if (animator != null && controller.isGrounded)
+            if (animator != null && grounded)
             {
                 // Kalo inputnya sedikit, bakal jalan santai (Walking)
                 // Kalo input mentok, baru lari kencang (Running)

@@ -556,7 +556,7 @@ public class EnemyAIController : MonoBehaviour
 
             if (isRecovering) 
             {
-                Quaternion lookRotation = Quaternion.LookRotation(directionToTarget);
+                Quaternion lookRotation = Quaternion.LookRotation(new Vector3(directionToTarget.x, 0f, directionToTarget.z));
                 yawRotation = Quaternion.RotateTowards(yawRotation, lookRotation, 360f * Time.deltaTime);
                 horizontalInput = 0f; // Horizontal Input 0f agar animasi pendayung tetap maju
                 combinedInputMagnitude = 1f; 
@@ -748,6 +748,7 @@ public class EnemyAIController : MonoBehaviour
                     // On collision the heading snaps to the EndPoint even when the current target
                     // is a box; recovery then turns toward the current target.
                     Vector3 directionToEnd = (endPointTarget.position - transform.position).normalized;
+                    directionToEnd.y = 0f; // yaw only
                     yawRotation = Quaternion.LookRotation(directionToEnd);
                     transform.rotation = yawRotation; 
                 }

@@ -97,10 +97,10 @@ public class InventoryDataManager : MonoBehaviour
         }
 
         // Hentikan coroutine lama jika ada
-        if (fetchCoroutine != null)
+        if (fetchCoroutine != null && (forceRefresh || !isLoaded))
         {
-            // Only one fetch runs at a time; a newer call cancels the older request before its
-            // result can overwrite the lists.
+            // Only one fetch runs at a time; a newer call that fetches cancels the older request
+            // before its result can overwrite the lists. A call served from memory leaves it running.
             StopCoroutine(fetchCoroutine);
             fetchCoroutine = null;
         }

@@ -223,6 +223,8 @@ public class InventoryDetailPanel : MonoBehaviour
         }
 
         string url = ApiConfig.Instance.GetEndpointUrl(EQUIP_ITEM_PATH);
+        // Kept for the answer: another item may be shown by the time it arrives.
+        int skinCategoryId = currentItem.skin_category_id;
 
         WWWForm form = new WWWForm();
         form.AddField("user_id", userId.ToString());
@@ -231,7 +233,7 @@ public class InventoryDetailPanel : MonoBehaviour
         form.AddField("new_status", newStatus); // Kirim status baru (toggle: 1 atau 0)
         // Sent so the server can unequip other items of the same skin category when this one is
         // equipped.
-        form.AddField("skin_category_id", currentItem.skin_category_id); // Kirim Skin Category ID untuk unequip skin lain
+        form.AddField("skin_category_id", skinCategoryId); // Kirim Skin Category ID untuk unequip skin lain
 
         // Disable tombol sementara agar tidak spam klik
         useButton.interactable = false;
@@ -260,7 +262,7 @@ public class InventoryDetailPanel : MonoBehaviour
                     Debug.Log($"[EquipAPI] Berhasil: {response.message_en}");
 
                     // LANGKAH CRITICAL: Update data lokal dan simpan ke cache
-                    UpdateLocalInventoryStatus(currentItem.item_id, currentItem.skin_category_id, newStatus);
+                    UpdateLocalInventoryStatus(itemId, skinCategoryId, newStatus);
                     InventoryDataManager.Instance.SaveLocalInventory();
 
                     // Panggil event di InventoryDataManager agar UIManager merefresh tampilan kartu

@@ -11,7 +11,7 @@ public class MaterialOrderEnsurer : MonoBehaviour
     public Material targetMaterialForElement1; 
     
     // Index 0-based untuk Element 1
-    private const int TARGET_INDEX = 0; 
+    private const int TARGET_INDEX = 1; 
 
     // Logika: Transplantasi Material agar masuk ke urutan TARGET_INDEX
     public void EnsureTargetMaterialIsAtElement1()
@@ -28,21 +28,20 @@ public class MaterialOrderEnsurer : MonoBehaviour
         // 2. Konversi ke List<Material> yang bisa diubah/sisipkan
         List<Material> materialList = currentMaterials.ToList(); 
 
-        // Cek jika array kosong
+        // Cek jika array belum punya Element 1
         if (materialList.Count < TARGET_INDEX + 1) 
         {
-            // Logika perluasan array jika Element 0 tdk ada
+            // Logika perluasan array jika Element 1 tdk ada
             int originalCount = materialList.Count;
             
-            // Penuhi slot hingga Index TARGET_INDEX (0)
+            // Penuhi slot hingga Index TARGET_INDEX (1)
             while (materialList.Count < TARGET_INDEX + 1) 
             {
-                // Padding slots stay null; with index 0 the loop adds exactly one slot, which is
-                // then filled.
+                // Padding slots stay null; the last slot added is then filled.
                 materialList.Add(null); // Tambahkan slot dummy
             }
             
-            // Pasang Material Utama di Element 1 (Index 0)
+            // Pasang Material Utama di Element 1 (Index 1)
             materialList[TARGET_INDEX] = targetMaterialForElement1;
             
             // Kembali ke Material[] dan apply langsung
@@ -54,7 +53,7 @@ public class MaterialOrderEnsurer : MonoBehaviour
 
         // --- KASUS SISIPKAN: Array memiliki isi ---
 
-        // 1. Cek apakah Material sudah ada di TARGET_INDEX (Index 0). Jika ya, selesai.
+        // 1. Cek apakah Material sudah ada di TARGET_INDEX (Index 1). Jika ya, selesai.
         if (materialList[TARGET_INDEX] == targetMaterialForElement1)
         {
             return;
@@ -80,7 +79,7 @@ public class MaterialOrderEnsurer : MonoBehaviour
         else
         {
             // Array memiliki setidaknya Index 0.
-            // Masukkan di TARGET_INDEX (Index 0), mendorong material lain ke kanan.
+            // Masukkan di TARGET_INDEX (Index 1), mendorong material lain ke kanan.
             materialList.Insert(TARGET_INDEX, targetMaterialForElement1);
         }
         

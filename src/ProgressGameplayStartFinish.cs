@@ -413,7 +413,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
         }
 
         // If there are no enemies, highestEnemyZ stays at MinValue and this returns 0.
-        if (playerZ > highestEnemyZ)
+        if (highestEnemyZ > float.MinValue && playerZ > highestEnemyZ)
         {
             return playerZ - highestEnemyZ;
         }

@@ -84,8 +84,7 @@ public class PurchaseManager : MonoBehaviour
 
             if (response.success)
             {
-                // Saldo dan kepemilikan mengikuti server. Profil dulu: fetch inventaris dari profil itu
-                // akan menghentikan fetch paksa yang dimulai lebih awal.
+                // Saldo dan kepemilikan mengikuti server: profil dulu, lalu inventaris.
                 yield return GameDataManager.Instance.LoadUserProfileManuallyCoroutine();
                 InventoryDataManager.Instance.StartFetchInventory(true);
             }

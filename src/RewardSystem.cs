@@ -96,9 +96,10 @@ public class RewardSystem : MonoBehaviour
         }
 
         // 2. Performansi Waktu Balapan (SCORE) - Diterapkan Win/Lose
-        // Score ditentukan oleh waktu balapan yang dicapai.
+        // Score ditentukan oleh waktu balapan yang dicapai: each second of the race takes
+        // scorePerSecondMultiplier off the base score, down to 0, so a faster finish scores more.
         float timeBonusScore = metrics.raceDuration * scorePerSecondMultiplier;
-        finalScore += Mathf.RoundToInt(timeBonusScore);
+        finalScore = Mathf.Max(0, finalScore - Mathf.RoundToInt(timeBonusScore));
         
         // 3. Bonus Coin per Leading Duration (HANYA MENANG)
         if (metrics.isWin)

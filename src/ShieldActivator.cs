@@ -22,6 +22,8 @@ public class ShieldActivator : MonoBehaviour
 
     public void ActivateShield(float duration)
     {
+        // The earlier shield's timer must not end the new one.
+        StopAllCoroutines();
         if (currentShieldInstance != null)
         {
             Destroy(currentShieldInstance);

@@ -344,7 +344,7 @@ public class ShopDetailPanel : MonoBehaviour
 
         // Tampilkan Item Value hanya jika Category ID menunjukkan item yang bisa memiliki nilai koleksi (Weapon, Skin, Ornament).
         // Utility (5), Ticket (6), Throw, Consumable (7, 8), Booster (9), Card (10) DILEWATKAN.
-        bool shouldShowValue = (data.category_id == 1 || data.category_id == 3 || data.category_id == 4);
+        bool shouldShowValue = (data.category_id == 1 || data.category_id == 2 || data.category_id == 3 || data.category_id == 4);
         
         // The parent is set on every call so that a previous item's value block does not stay
         // visible.
@@ -444,14 +444,14 @@ public class ShopDetailPanel : MonoBehaviour
 
         if (targetRenderer != null)
         {
-            // Metode standar untuk mengganti material (akan membuat material baru di memori)
-            Material[] newMaterials = targetRenderer.materials;
+            // sharedMaterials: no instanced copies are made, so none is left behind when the model goes.
+            Material[] newMaterials = targetRenderer.sharedMaterials;
             // Only slot 0 of the first Renderer found in the hierarchy is replaced; other
             // renderers and slots keep their materials.
             newMaterials[0] = material;
             // The materials array has to be assigned back, because changing the returned copy
             // alone does not affect the renderer.
-            targetRenderer.materials = newMaterials;
+            targetRenderer.sharedMaterials = newMaterials;
         }
         else
         {

@@ -434,7 +434,9 @@ public class SkillController : MonoBehaviour
 
         if (boatControllerRef != null)
         {
-            boatControllerRef.ActivateBoosterVFX();
+            // The effect follows the toggle: shown only while the booster is on.
+            if (IsBoosterActive) boatControllerRef.ActivateBoosterVFX();
+            else boatControllerRef.DeactivateBoosterVFX();
         }
     }
     

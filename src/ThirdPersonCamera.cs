@@ -19,7 +19,8 @@ public class ThirdPersonCamera : MonoBehaviour
     {
         Vector3 angles = transform.eulerAngles;
         currentX = angles.y;
-        currentY = angles.x;
+        // eulerAngles.x reads a slight upward pitch as about 350; the clamp needs it as -10.
+        currentY = angles.x > 180f ? angles.x - 360f : angles.x;
     }
 
     void Update()

@@ -31,10 +31,10 @@ public class VisualSettingsManager : MonoBehaviour
         InitializeDropdown(textureDropdown, SetTextureQuality, TEXTURE_KEY, GetTextureIndex(QualitySettings.globalTextureMipmapLimit));
 
         // Add listeners for dynamic updates
-        qualityDropdown.onValueChanged.AddListener(SetQualityLevel);
-        antiAliasingDropdown.onValueChanged.AddListener(SetAntiAliasing);
-        shadowDropdown.onValueChanged.AddListener(SetShadowQuality);
-        textureDropdown.onValueChanged.AddListener(SetTextureQuality);
+        if (qualityDropdown != null) qualityDropdown.onValueChanged.AddListener(SetQualityLevel);
+        if (antiAliasingDropdown != null) antiAliasingDropdown.onValueChanged.AddListener(SetAntiAliasing);
+        if (shadowDropdown != null) shadowDropdown.onValueChanged.AddListener(SetShadowQuality);
+        if (textureDropdown != null) textureDropdown.onValueChanged.AddListener(SetTextureQuality);
     }
 
     private void InitializeDropdown(TMP_Dropdown dropdown, UnityEngine.Events.UnityAction<int> setFunction, string playerPrefsKey, int defaultIndex)

@@ -38,18 +38,18 @@ public class LooksTests
 
         var order = Named("Flag").GetComponent<MaterialOrderEnsurer>();
         Assert.Equal("called", Harness.Do("call " + PathOf(order.gameObject) + " MaterialOrderEnsurer.EnsureTargetMaterialIsAtElement1"));
-        Assert.Equal(new[] { "Trim", "Cloth" }, R("Flag").sharedMaterials.Select(m => m.name));
+        Assert.Equal(new[] { "Cloth", "Trim" }, R("Flag").sharedMaterials.Select(m => m.name));
 
         var cull = UnityEngine.Object.FindObjectOfType<SetLayerCullDistances>();
         Assert.Equal(cull.cullDistance, cull.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer(cull.targetLayerName)]);
     }
 
     [Theory]
-    [InlineData("", "T")]
-    [InlineData("T", "T")]
-    [InlineData("A,T", "T,A")]
-    [InlineData("A,B", "T,A,B")]
-    public void EnsurerPutsTargetAtIndexZeroOnceKeepingTheRestInOrder(string before, string after)
+    [InlineData("A", "A,T")]
+    [InlineData("T,A", "A,T")]
+    [InlineData("A,T", "A,T")]
+    [InlineData("A,B", "A,T,B")]
+    public void EnsurerPutsTargetAtElementOneOnceKeepingTheRestInOrder(string before, string after)
     {
         EngineHost.Reset();
         var target = new Material("T");
@@ -65,7 +65,7 @@ public class LooksTests
         order.EnsureTargetMaterialIsAtElement1();
         Material[] result = order.targetRenderer.sharedMaterials;
         Assert.Equal(after, string.Join(",", result.Select(m => m.name)));
-        Assert.Same(target, result[0]);
+        Assert.Same(target, result[1]);
     }
 
     [Theory]

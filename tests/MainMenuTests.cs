@@ -208,8 +208,12 @@ public class MainMenuTests : GameTest
         Do("click Canvas/InventoryPanel/Boats");
         Do("click " + Card(1, 1));
         Assert.Equal("ModelMaterial_1", Get<Renderer>("Canvas/InventoryPanel/Detail/Preview/Model_1(Clone)").sharedMaterial.name);
-        Equip(1, 1, "EQUIP");
+        // EQUIP item 1 and at once open item 2: the answer marks item 1.
+        UIHost.Click(Find("Canvas/InventoryPanel/Detail/Panel/Use"));
+        UIHost.Click(Find(Card(2, 1)));
+        Until(() => !Active("Canvas/InventoryPanel/Detail/Panel"));
         Assert.True(Active(Card(1, 1) + "/Equipped"));
+        Assert.False(Active(Card(2, 1) + "/Equipped"));
         Equip(2, 1, "EQUIP");
         Assert.True(Active(Card(2, 1) + "/Equipped"));
         Assert.False(Active(Card(1, 1) + "/Equipped"));
@@ -249,6 +253,11 @@ public class MainMenuTests : GameTest
         Do("click Canvas/InventoryPanel/Outfits");
         Assert.Empty(Cards());
         Assert.False(InventoryDataManager.Instance.HasItem(4));
+
+        // A refresh (as a purchase forces) is on its way when the panel asks again: it still lands.
+        InventoryDataManager.Instance.StartFetchInventory(true);
+        InventoryDataManager.Instance.StartFetchInventory();
+        Until(() => InventoryDataManager.Instance.HasItem(4));
     }
 
     // --- 18. Language ---
@@ -321,6 +330,16 @@ public class MainMenuTests : GameTest
         Do("click Canvas/MainPanel/Settings");
         Do("click Canvas/SettingsPanel/Tabs/TabGraphics");
         Assert.Equal(1, Get<TMP_Dropdown>("Canvas/SettingsPanel/GraphicsTab/Quality").value);
+
+        // A manager with a dropdown left unassigned still listens to the others.
+        TMP_Dropdown shadows = null;
+        EngineHost.Build(() =>
+        {
+            var visual = Kit.Add<VisualSettingsManager>("Graphics");
+            visual.shadowDropdown = shadows = Kit.Add<TMP_Dropdown>("Shadows", visual.transform);
+        });
+        shadows.value = 0;
+        Assert.Equal(ShadowResolution.Low, QualitySettings.shadowResolution);
     }
 
     // --- 20. Settings by Escape ---

@@ -104,6 +104,14 @@ public class RaceTests
         Assert.Null(Find("PlayerBoat/StunStars(Clone)"));
         Assert.True((Player.position - stunnedAt).magnitude > 1f);
         Release(A, D);
+
+        // At rest with no key held, a push from behind carries the boat on until the water stops it.
+        Get<BoatController>("PlayerBoat").StunBoat(0.1f);
+        Harness.Wait(0.2f);
+        Find("EnemyBoat_1").transform.position = Player.position - new Vector3(0f, 0f, 4.5f);
+        float restZ = Player.position.z;
+        Harness.Wait(1f);
+        Assert.InRange(Player.position.z - restZ, 2f, 5f);
     }
 
     // ---- 29. Energy and booster ----
@@ -114,6 +122,7 @@ public class RaceTests
         StartRace();
         ToGo();
         SkillController skills = Get<SkillController>("SkillController");
+        UnityEngine.Object.Destroy(Find("World/MysteryBoxes/Box_1")); // its skill could refill the energy
         Hold(A, D);
         float start = Energy.CurrentEnergy;
         Harness.Wait(0.5f);
@@ -250,6 +259,7 @@ public class RaceTests
         Assert.True(RunUntil(() => Find("World/MysteryBoxes/Box_1") == null, 3.5f));
         Assert.Equal("x1", Text("Canvas/Skills/Throw/Count"));
         Release(A, D);
+        Get<Rigidbody>("PlayerBoat").velocity = Vector3.zero; // the boat waits by Box_1, not drifting on
         // Box_2 lies 3 m off EnemyBoat_1's line: the enemy steers to it.
         Assert.True(RunUntil(() => Find("World/MysteryBoxes/Box_2") == null, 8f));
         Assert.Equal(2, enemy.currentShieldCharges);
@@ -311,7 +321,7 @@ public class RaceTests
         int score = int.Parse(Text("Canvas/FinishPanel/Panel/ScoreBox/Value").Replace(",", ""));
         if (paddleFromGo) Assert.InRange(coins, 1100, 2000);
         else Assert.Equal(500, coins);
-        Assert.InRange(score, paddleFromGo ? 890 : 340, paddleFromGo ? 945 : 460);
+        Assert.InRange(score, paddleFromGo ? 630 : 0, paddleFromGo ? 710 : 0); // 800 (win) or 100, less 10 a second
         Assert.Null(Find("Canvas/FinishPanel/Panel/TapText"));
 
         Harness.Wait(3.1f);
@@ -325,9 +335,23 @@ public class RaceTests
         Assert.Equal("MainMenu", Scene);
     }
 
+    [Fact]
+    public void AWinWithNoEnemyLeftOnTheTrackHasNoLeadBonus()
+    {
+        StartRace();
+        ToGo();
+        UnityEngine.Object.Destroy(Find("EnemyBoat_1"));
+        UnityEngine.Object.Destroy(Find("EnemyBoat_2"));
+        Hold(A, D);
+        Assert.True(RunUntil(() => Find("Canvas/FinishPanel/Panel") != null, 15f));
+        Release(A, D);
+        // 750 for the win and 10 a second in the lead; no enemy, no lead distance.
+        Assert.InRange(int.Parse(Text("Canvas/FinishPanel/Panel/CoinBox/Value").Replace(",", "")), 750, 900);
+    }
+
     [Theory]
-    [InlineData(true, 20.04f, 12.4f, 3.2f, 922, 1000)]
-    [InlineData(false, 30.26f, 12.4f, 0f, 500, 403)]
+    [InlineData(true, 20.04f, 12.4f, 3.2f, 922, 600)]
+    [InlineData(false, 30.26f, 12.4f, 0f, 500, 0)]
     public void RewardSystemSumsWinAndLoseRewards(bool win, float duration, float leading, float lead, int coins, int score)
     {
         StartRace();
@@ -384,11 +408,19 @@ public class RaceTests
         Hold(A, D);
         Harness.Wait(3f);
         Release(A, D);
-        Harness.Wait(2f);
-        Vector3 offset = Find("MainCamera").transform.position - Player.position;
+        Harness.Wait(4f);
+        Transform camera = Find("MainCamera").transform;
+        Vector3 offset = camera.position - Player.position;
         Assert.Equal(6f, offset.y, 0);
         Assert.Equal(-14.21f, offset.z, 0);
-        Assert.True(Find("MainCamera").transform.forward.z > 0.8f);
+        Assert.True(camera.forward.z > 0.8f);
+
+        // Top-down: straight above the boat the camera keeps its heading when the boat shifts a little.
+        Harness.Do("key C");
+        Harness.Wait(3f);
+        Player.position += new Vector3(0.05f, 0f, 0f);
+        Harness.Wait(1f);
+        Assert.True((camera.rotation * Vector3.up).z > 0.99f);
     }
 
     // ---- 37. Endless track ----

@@ -81,7 +81,7 @@ public class ShopTests : GameTest
         Assert.False(Active(Detail + "RupiahBuy/SpecialIndicator"));
         Assert.Equal(valueCoin, Text(Detail + "ItemValue/CoinValue/Value"));
         Assert.Equal(valueDiamond, Text(Detail + "ItemValue/DiamondValue/Value"));
-        Assert.Equal(valueCoin != null || valueDiamond != null, Active(Detail + "ItemValue"));
+        Assert.True(Active(Detail + "ItemValue")); // categories 1-4, skins included
 
         // Slot 0 of the model: the skin material for category 2, the model's own otherwise.
         ItemData data = ShopDataManager.Instance.GetItemById(item);

@@ -65,7 +65,10 @@ public static partial class Scenes
         // The player's boat.
         GameObject player = Kit.Obj("PlayerBoat");
         player.tag = "Player";
-        player.AddComponent<Rigidbody>().useGravity = false;
+        var playerBody = player.AddComponent<Rigidbody>();
+        playerBody.useGravity = false;
+        playerBody.mass = 10f; // a collision impulse of 50 pushes it at 5 m/s
+        playerBody.drag = 1f;  // the water slows a boat that is not paddled
         player.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 4f);
         var boatAudio = player.AddComponent<AudioSource>();
         var boat = player.AddComponent<BoatController>();

@@ -6,7 +6,7 @@ public static partial class Scenes
     /// The looks of GamePlay (job 40), under ROOT/Looks: Buoy (RandomTextureAssigner on _BaseMap),
     /// Hut (RandomMaterialAssigner: Roof on _BaseMap, Wall on _MainTex), Trees/Tree_0..2 (BatchRandomTextureSync
     /// on Trees: Leaves on _BaseMap, Tree_0 the source), Cloud (SpriteRenderer, RandomSpriteGenerator),
-    /// Flag (MaterialOrderEnsurer: Cloth, Trim with Trim the target); SetLayerCullDistances on the camera for
+    /// Flag (MaterialOrderEnsurer: Trim, Cloth with Trim the target); SetLayerCullDistances on the camera for
     /// layer 8 "3DObject" at 80 m.
     /// </summary>
     static void GamePlayLooks(Transform root, Camera camera)
@@ -47,7 +47,7 @@ public static partial class Scenes
 
         var flag = Kit.Add<MeshRenderer>("Flag", looks);
         Material trim = new Material("Trim");
-        flag.sharedMaterials = new[] { new Material("Cloth"), trim };
+        flag.sharedMaterials = new[] { trim, new Material("Cloth") };
         var order = flag.gameObject.AddComponent<MaterialOrderEnsurer>();
         order.targetRenderer = flag;
         order.targetMaterialForElement1 = trim;

@@ -12,7 +12,6 @@ namespace UnityEngine
         [SerializeField] internal float m_Height = 2f;
 
         const float Eps = 1e-4f;      // overlap tolerance, so resting contacts do not block sideways moves
-        const float Contact = 1e-3f;  // how close the floor must be to count as standing on it
 
         public bool isGrounded { get; private set; }
 
@@ -27,8 +26,8 @@ namespace UnityEngine
 
         // Moves along X, then Z, then Y, each stopped at the face of the first collider in the way.
         // A downward move lands on the highest top it reaches (lifting the capsule out of a floor it sank
-        // into, up to its centre) and sets isGrounded; a move with no vertical part is grounded when the
-        // capsule rests on a top.
+        // into, up to its centre) and sets isGrounded; as in Unity, a move with no downward part is not
+        // grounded.
         public void Move(Vector3 motion)
         {
             isGrounded = false;
@@ -86,21 +85,6 @@ namespace UnityEngine
             }
 
             transform.position += new Vector3(done[0], done[1], done[2]);
-
-            if (want[1] == 0f && !grounded)
-            {
-                foreach (Bounds o in blockers)
-                {
-                    float[] omn = { o.min.x, o.min.y, o.min.z };
-                    float[] omx = { o.max.x, o.max.y, o.max.z };
-                    if (OverlapsAcross(1, mn, mx, omn, omx) && MathF.Abs(omx[1] - mn[1]) <= Contact)
-                    {
-                        grounded = true;
-                        break;
-                    }
-                }
-            }
-
             isGrounded = grounded;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): Physics, a plain step (bodies move by their velocity,
-// no gravity or collision response) that sends OnTriggerEnter/OnCollisionEnter when colliders start to
-// overlap, and OverlapSphere.
+// slowed by their drag; no gravity or collision response) that sends OnTriggerEnter/OnCollisionEnter
+// when colliders start to overlap, and OverlapSphere.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -37,6 +37,7 @@ namespace UnityEngine
                 if (rb == null || rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
                 rb.velocity += rb.m_PendingVelocityChange;
                 rb.m_PendingVelocityChange = Vector3.zero;
+                if (rb.m_Drag > 0f) rb.velocity /= 1f + rb.m_Drag * dt;
                 Vector3 v = rb.velocity;
                 if (v.sqrMagnitude > 0f) rb.transform.position += v * dt;
             }

@@ -11,6 +11,7 @@ namespace UnityEngine
         [SerializeField] internal float m_Mass = 1f;
         [SerializeField] internal bool m_UseGravity = true;
         [SerializeField] internal bool m_IsKinematic;
+        [SerializeField] internal float m_Drag;
         Vector3 m_Velocity, m_AngularVelocity;
         // Forces added since the last physics step; the step applies them, as Unity does.
         internal Vector3 m_PendingVelocityChange;
@@ -20,6 +21,8 @@ namespace UnityEngine
         public float mass { get => m_Mass; set => m_Mass = MathF.Max(value, 1e-7f); }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+        // Linear damping: each step the velocity is divided by (1 + drag * dt).
+        public float drag { get => m_Drag; set => m_Drag = MathF.Max(value, 0f); }
 
         // Forces on a kinematic body are ignored, as in Unity; the velocity changes at the next step.
         public void AddForce(Vector3 force, ForceMode mode)
