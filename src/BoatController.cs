@@ -110,7 +110,7 @@ public class BoatController : MonoBehaviour
     private float combinedInputMagnitude;
 
     // Variabel Input UI
-    private bool isUILefgInputActive;
+    private bool isUILeftInputActive;
     private bool isUIRightInputActive;
     
     // Variabel Stun
@@ -201,7 +201,7 @@ public class BoatController : MonoBehaviour
             isLeftInputActive = false;
             isRightInputActive = false;
             combinedInputMagnitude = 0f;
-            isUILefgInputActive = false;
+            isUILeftInputActive = false;
             isUIRightInputActive = false;
             
             SetAnimationConditions();
@@ -219,7 +219,7 @@ public class BoatController : MonoBehaviour
         bool leftKeyDown = leftKeys.Any(key => Input.GetKeyDown(key));
         bool rightKeyDown = rightKeys.Any(key => Input.GetKeyDown(key));
 
-        isLeftInputActive = keyboardLeftActive || isUILefgInputActive;
+        isLeftInputActive = keyboardLeftActive || isUILeftInputActive;
         isRightInputActive = keyboardRightActive || isUIRightInputActive;
 
         // --- 2. Logika Input/Arah ---
@@ -627,7 +627,7 @@ public class BoatController : MonoBehaviour
     // --- IMPLEMENTASI UI BUTTON (Dipanggil dari Event Trigger) ---
     public void OnUIPointerDownLeft()
     {
-        isUILefgInputActive = true;
+        isUILeftInputActive = true;
         // UI presses feed the same quick-click logic as keyboard presses, so keys and buttons can
         // be mixed in one alternating pair.
         HandleNewInput(true); 
@@ -635,7 +635,7 @@ public class BoatController : MonoBehaviour
     
     public void OnUIPointerUpLeft()
     {
-        isUILefgInputActive = false;
+        isUILeftInputActive = false;
     }
 
     public void OnUIPointerDownRight()

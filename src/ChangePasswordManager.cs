@@ -104,7 +104,7 @@ public class ChangePasswordManager : MonoBehaviour
         confirmButton.interactable = false;
         
         // Ambil Endpoint URL dari Singleton ApiConfig
-        string baseUrl = ApiConfig.Instance.GetEndpointUrl("change_password.php");
+        string url = ApiConfig.Instance.GetEndpointUrl("change_password.php");
         
         // Data yang akan dikirim (JSON)
         string jsonPayload = JsonUtility.ToJson(new ChangePasswordPayload
@@ -118,7 +118,7 @@ public class ChangePasswordManager : MonoBehaviour
         byte[] bodyRaw = Encoding.UTF8.GetBytes(jsonPayload);
 
         // Buat Request POST
-        using (UnityWebRequest webRequest = new UnityWebRequest(baseUrl, "POST"))
+        using (UnityWebRequest webRequest = new UnityWebRequest(url, "POST"))
         {
             // The body is raw JSON, so the server reads a JSON body rather than POST form fields,
             // unlike the login and register forms.

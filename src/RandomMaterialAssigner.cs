@@ -36,13 +36,13 @@ public class RandomMaterialAssigner : MonoBehaviour
         }
 
         // rend.materials gives per-renderer instances, so changes affect only this object.
-        Material[] sharedMaterials = rend.materials;
+        Material[] materials = rend.materials;
 
         foreach (var config in configurations)
         {
             // StartsWith matches instance names with the " (Instance)" suffix; the first prefix
             // match wins.
-            Material targetMaterial = sharedMaterials.FirstOrDefault(m => m.name.StartsWith(config.targetMaterialName));
+            Material targetMaterial = materials.FirstOrDefault(m => m.name.StartsWith(config.targetMaterialName));
 
             if (targetMaterial == null)
             {

@@ -98,8 +98,8 @@ public class RewardSystem : MonoBehaviour
         // 2. Performansi Waktu Balapan (SCORE) - Diterapkan Win/Lose
         // Score ditentukan oleh waktu balapan yang dicapai: each second of the race takes
         // scorePerSecondMultiplier off the base score, down to 0, so a faster finish scores more.
-        float timeBonusScore = metrics.raceDuration * scorePerSecondMultiplier;
-        finalScore = Mathf.Max(0, finalScore - Mathf.RoundToInt(timeBonusScore));
+        float timePenaltyScore = metrics.raceDuration * scorePerSecondMultiplier;
+        finalScore = Mathf.Max(0, finalScore - Mathf.RoundToInt(timePenaltyScore));
         
         // 3. Bonus Coin per Leading Duration (HANYA MENANG)
         if (metrics.isWin)

@@ -56,8 +56,8 @@ public class ShopSkillManager : MonoBehaviour
         return (LanguageSelector.CurrentLanguage == "id") ? messageID : messageEN;
     }
     
-    // Pembuatan Mock ItemData untuk pesan sukses
-    private ItemData CreateMockItemData(int itemId, string name, int price, string currencyType)
+    // Pembuatan ItemData lokal untuk permintaan pembelian
+    private ItemData CreateLocalItemData(int itemId, string name, int price, string currencyType)
     {
         // Only price fields are filled, and only for coin or diamond; every other field keeps its
         // default value.
@@ -218,7 +218,7 @@ public class ShopSkillManager : MonoBehaviour
     {
         // The random throw item is sent as a full ItemData built locally, because
         // SendPurchaseRequest takes an item object.
-        ItemData itemToBuy = CreateMockItemData(throwItemGenericID, "Random Throw Item", throwItemPriceCoin, "coin");
+        ItemData itemToBuy = CreateLocalItemData(throwItemGenericID, "Random Throw Item", throwItemPriceCoin, "coin");
         
         StartSkillPurchaseFlow(throwItemGenericID, "Random Throw Item", "coin", throwItemPriceCoin,
                                "Random Throw Item", "Item Lempar Acak",
@@ -253,9 +253,9 @@ public class ShopSkillManager : MonoBehaviour
         }
 
         // 2. Siapkan Pesan Konfirmasi
-        string currencyTextEN = $"{localizedItemNameEN} ({price} Coin)";
-        string currencyTextID = $"{localizedItemNameID} ({price} Koin)";
-        string itemTitle = GetLocalizedMessage(currencyTextEN, currencyTextID);
+        string itemTitleEN = $"{localizedItemNameEN} ({price} Coin)";
+        string itemTitleID = $"{localizedItemNameID} ({price} Koin)";
+        string itemTitle = GetLocalizedMessage(itemTitleEN, itemTitleID);
         
         string messageConfirmEN = "Are you sure you want to purchase this item?";
         string messageConfirmID = "Apakah Anda yakin ingin membeli item ini?";

@@ -357,9 +357,9 @@ public class SkillController : MonoBehaviour
     {
         if (IsBoosterActive)
         {
-            float energyUsed = energySystem.Consume(energyConsumptionRate);
+            float remainingEnergy = energySystem.Consume(energyConsumptionRate);
 
-            if (energyUsed <= 0)
+            if (remainingEnergy <= 0)
             {
                 IsBoosterActive = false;
             }

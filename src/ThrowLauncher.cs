@@ -112,8 +112,8 @@ public class ThrowLauncher : MonoBehaviour
         if (projectile != null)
         {
             projectile.launcherObject = gameObject; // Inisialisasi Pelempar
-            List<string> ignorePrefixes = new List<string> { "Enemy", "EnemyAI" };
-            projectile.Launch(transform.forward * launchSpeed, ignorePrefixes); // Launch terpusat
+            List<string> targetTags = new List<string> { "Enemy", "EnemyAI" };
+            projectile.Launch(transform.forward * launchSpeed, targetTags); // Launch terpusat
             Debug.Log($"[ThrowLauncher]: Item '{currentThrowablePrefab.name}' diluncurkan. Sisa: {GetActiveItemCount() - 1}");
         }
         else
