@@ -529,8 +529,7 @@ public class BoatController : MonoBehaviour
                 // same position give a zero vector and no push.
                 Vector3 impactDirection = transform.position - collision.transform.position;
                 impactDirection.Normalize();
-                float forceMagnitude = collisionImpactForce;
-                rb.AddForce(impactDirection * forceMagnitude, ForceMode.Impulse);
+                rb.AddForce(impactDirection * collisionImpactForce, ForceMode.Impulse);
             }
         }
     }

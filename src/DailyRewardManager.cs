@@ -88,7 +88,7 @@ public class DailyRewardManager : MonoBehaviour
              }
         }
         
-        string url = $"{ApiConfig.Instance.GetEndpointUrl(GET_STATUS_ENDPOINT)}";
+        string url = ApiConfig.Instance.GetEndpointUrl(GET_STATUS_ENDPOINT);
         WWWForm form = new WWWForm();
         form.AddField("user_id", userID);
 

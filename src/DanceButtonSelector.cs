@@ -68,7 +68,7 @@ public class DanceButtonSelector : MonoBehaviour
         if (playerAnimator == null || string.IsNullOrEmpty(floatName)) return;
         
         // === AKSI UTAMA: SET FLOAT THRESHOLD ===
-        playerAnimator.SetFloat(floatName, (float)danceThresholdValue);
+        playerAnimator.SetFloat(floatName, danceThresholdValue);
 
         Debug.Log($"[BUTTON CLICK] Player memilih Animasi Joget Index {danceThresholdValue}.");
 

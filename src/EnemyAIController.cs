@@ -324,7 +324,7 @@ public class EnemyAIController : MonoBehaviour
         {
             // The EndPoint height is replaced by the boat's own, so only horizontal distance
             // counts toward finishing.
-            Vector3 aiPosition = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            Vector3 aiPosition = transform.position;
             Vector3 endPointPosition = new Vector3(endPointTarget.position.x, aiPosition.y, endPointTarget.position.z);
             
             if (Vector3.Distance(aiPosition, endPointPosition) <= finishDistanceThreshold)
@@ -565,11 +565,10 @@ public class EnemyAIController : MonoBehaviour
 
             // Normal Targeting Logic
             float angle = Vector3.SignedAngle(transform.forward, directionToTarget, Vector3.up);
-            float targetThreshold = steeringSensitivity;
 
             // The dead zone around straight ahead stops the boat from oscillating left and right
             // every frame.
-            if (Mathf.Abs(angle) > targetThreshold)
+            if (Mathf.Abs(angle) > steeringSensitivity)
             {
                 horizontalInput = (angle > 0) ? 1f : -1f;
             }

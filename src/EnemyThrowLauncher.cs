@@ -225,10 +225,9 @@ public class EnemyThrowLauncher : MonoBehaviour
         Vector3 baseDirection = (playerTarget.position - launchPoint.position).normalized;
         // Aimed at the player's position at launch time; the item does not follow the player
         // afterwards.
-        Vector3 finalDirection = baseDirection; // Arah lemparan TANPA HOMING
         
         // 2. Buat instance objek
-        GameObject thrownObj = Instantiate(prefab, launchPoint.position, Quaternion.LookRotation(finalDirection));
+        GameObject thrownObj = Instantiate(prefab, launchPoint.position, Quaternion.LookRotation(baseDirection));
         // The launcher reference lets ThrowableObject identify who threw it; only the "Player" tag
         // is passed as a target.
         ThrowableObject throwable = thrownObj.GetComponent<ThrowableObject>(); 
@@ -240,7 +239,7 @@ public class EnemyThrowLauncher : MonoBehaviour
             
             List<string> targetTags = new List<string> { "Player" };
             // Mengirimkan vektor arah lurus tanpa homing
-            throwable.Launch(finalDirection * speedMultiplier, targetTags); 
+            throwable.Launch(baseDirection * speedMultiplier, targetTags); 
         }
         else
         {

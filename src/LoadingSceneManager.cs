@@ -40,8 +40,7 @@ public class LoadingSceneManager : MonoBehaviour
         while (!operation.isDone)
         {
             // Hitung target progres (Unity async progress berhenti di 0.9f karena scene masih disiapkan di background)
-            float rawProgress = Mathf.Clamp01(operation.progress / 0.9f);
-            targetProgress = rawProgress;
+            targetProgress = Mathf.Clamp01(operation.progress / 0.9f);
 
             // Animasi slider mengalir mulus ke target, bukan lompat-lompat
             if (loadingSlider != null)

@@ -185,7 +185,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
         
         countdownPanel.SetActive(true);
         string readyText = GetLocalizedMessage("Ready?", "Siap?");
-        countdownText.text = $"{readyText}"; 
+        countdownText.text = readyText; 
         
         // Each step lasts max(scaleDuration, waitAfter) seconds. With the defaults the countdown
         // takes 1.5 + 3 × 1 + 0.5 = 5 seconds.
@@ -198,7 +198,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
         }
 
         string goText = GetLocalizedMessage("Go!", "Mulai!");
-        countdownText.text = $"{goText}"; 
+        countdownText.text = goText; 
         yield return StartCoroutine(ScaleText(0.5f));
 
         // MULAI GAMEPLAY

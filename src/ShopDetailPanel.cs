@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro; // Wajib: Menggunakan TextMeshPro untuk UI teks
 using UnityEngine.UI; // Wajib: Jika ada Image atau tombol standar
-using System; // Wajib: Menggunakan Convert untuk konversi harga dan Object ID
 using System.Globalization; // Wajib: Diperlukan untuk formatting angka Rupiah (N0)
 using System.Collections.Generic; // Wajib: Diperlukan untuk List<int>
 
@@ -267,11 +266,8 @@ public class ShopDetailPanel : MonoBehaviour
         // Diaktifkan jika can_buy_rupiah == 1, is_purchasable == 1, DAN salah satu harga Rupiah (regular/special) > 0
         if (data.can_buy_rupiah == 1 && data.is_purchasable == 1 && rupiahBuyButtonRoot != null)
         {
-            // Harga Rupiah dikonversi ke int
-            int priceRupiah = Convert.ToInt32(data.price_rupiah); 
-            // Convert.ToInt32 throws on a value it cannot parse, which stops button setup partway
-            // through.
-            int specialPriceRupiah = Convert.ToInt32(data.special_price_rupiah);
+            int priceRupiah = data.price_rupiah;
+            int specialPriceRupiah = data.special_price_rupiah;
 
             // The button shows if either rupiah price is positive, so a special price alone is
             // enough even when the regular price is 0.
@@ -394,9 +390,7 @@ public class ShopDetailPanel : MonoBehaviour
         }
         
         // 1. Konversi Object ID ke fungsi pencarian di Asset Manager
-        int objectId = 0;
-        // An unparseable object id is silently treated as 0 and looked up as such.
-        try { objectId = Convert.ToInt32(data.item_object_id); } catch { }
+        int objectId = data.item_object_id;
         
         // 2. Dapatkan Prefab Utama
         GameObject prefabToSpawn = ShopAssetManager.Instance.GetPrefabByObjectId(objectId);
@@ -483,11 +477,8 @@ public class ShopDetailPanel : MonoBehaviour
                 pricePaid = item.special_price_diamond > 0 ? item.special_price_diamond : item.price_diamond;
                 break;
             case "rupiah":
-                // Harga Rupiah dikonversi ke int
-                int specialPriceRupiah = Convert.ToInt32(item.special_price_rupiah);
-                // Rupiah values are converted again here, so a value that fails to parse also
-                // throws when the button is clicked.
-                int priceRupiah = Convert.ToInt32(item.price_rupiah);
+                int specialPriceRupiah = item.special_price_rupiah;
+                int priceRupiah = item.price_rupiah;
                 pricePaid = specialPriceRupiah > 0 ? specialPriceRupiah : priceRupiah;
                 break;
         }
