@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq; // Diperlukan untuk fungsi Any(), Where() dan ToArray()
 
 /// <summary>
-/// Script pengendali perahu untuk gameplay. Menangani pergerakan, input, integrasi sistem, efek visual, SFX, dan SCRIPT BARU: Quick Click Boost.
+/// Script pengendali perahu untuk gameplay. Menangani pergerakan, input, integrasi sistem, efek visual, SFX, dan Quick Click Boost.
 /// </summary>
 public class BoatController : MonoBehaviour
 {
@@ -82,7 +82,7 @@ public class BoatController : MonoBehaviour
     // Referensi ke instance UI VFX yang saat ini aktif
     private GameObject activeBoosterVFXUI;
     
-    // --- SFX PENDAYUNG BARU ---
+    // --- SFX PENDAYUNG ---
     [Header("Audio Settings")]
     [Tooltip("Komponen AudioSource pada objek ini.")]
     public AudioSource boatAudioSource;

@@ -92,7 +92,7 @@ public class CameraFollow : MonoBehaviour
         );
     }
     
-    // --- FUNGSI BARU: Memilih Posisi Kamera dan Update Status Text ---
+    // --- Memilih Posisi Kamera dan Update Status Text ---
     public void NextCameraPreset()
     {
         // Awake fills the default presets when the array is empty, so this branch is reached only

@@ -233,7 +233,7 @@ public class EnemyAIController : MonoBehaviour
             }
             // ----------------------------------------------------
 
-            // --- LOGIKA RECOVERY LOOP (ADAPTIF ASLI) ---
+            // --- LOGIKA RECOVERY LOOP (ADAPTIF) ---
             if (isRecovering)
             {
                 recoveryTimer -= Time.deltaTime;
@@ -715,7 +715,7 @@ public class EnemyAIController : MonoBehaviour
     }
         
 
-    // Tabrakan sekarang hanya mendorong Rigidbody dan memberikan pemulihan tunggal
+    // Tabrakan hanya mendorong Rigidbody dan memberikan pemulihan tunggal
     void OnCollisionEnter(Collision collision)
     {
         if (gameManager != null && gameManager.isGameActive && !hasFinished)

@@ -4,7 +4,6 @@ using System.Collections;
 using TMPro;
 using System.Collections.Generic; // Diperlukan jika ada logika List
 using UnityEngine.SceneManagement; // <--- PENTING: Diperlukan untuk SceneManager.LoadScene
-using UnityEngine.Events; // Diperlukan untuk UnityEvent, memperbaiki error CS0246
 
 /// <summary>
 /// Shows the end-of-race panel, picks win or lose art, sound and text, and runs the return-to-lobby
@@ -29,7 +28,7 @@ public class FinishPanelController : MonoBehaviour
     /// </summary>
     [SerializeField] private string lobbySceneName = "LobbyScene"; // Nama scene Lobby Anda
 
-    // --- Core UI References (Sebagian besar tetap) ---
+    // --- Core UI References ---
     [Header("Core UI References")]
     [Tooltip("Panel Utama yang akan diaktifkan/dinonaktifkan.")]
     [SerializeField] private GameObject finishPanelRoot;
@@ -39,7 +38,7 @@ public class FinishPanelController : MonoBehaviour
     [SerializeField] private Image decorativeBackgroundImage;
     [SerializeField] private GameObject winOnlyDecoration;
 
-    // --- New UI References for Lobby Return ---
+    // --- UI References for Lobby Return ---
     // Button biasa untuk mengaktifkan aksi tap
     [SerializeField] private Button backToLobbyButton; 
     
@@ -282,10 +281,10 @@ public class FinishPanelController : MonoBehaviour
         }
 
         // 3. Mulai Countdown Otomatis (15 detik)
-        // Kita panggil Coroutine CountdownTimeRoutine dan tunggu hingga selesai.
+        // Kita panggil Coroutine AutoReturnCountdownRoutine dan tunggu hingga selesai.
         yield return StartCoroutine(AutoReturnCountdownRoutine());
         
-        // Jika CountdownRoutine selesai (tidak dibatalkan oleh aksi tap), durasi 15 detik telah habis.
+        // Jika AutoReturnCountdownRoutine selesai (tidak dibatalkan oleh aksi tap), durasi 15 detik telah habis.
         
         // 4. Jika player belum tap dalam 15 detik, kembali ke Lobby otomatis.
         BackToLobby();

@@ -66,7 +66,7 @@ public class InventoryDetailPanel : MonoBehaviour
         this.currentItem = item;
         this.assetMapping = mapping;
 
-        // --- LOGIKA PENGAMBILAN ASET DARI MAPPING BARU ---
+        // --- LOGIKA PENGAMBILAN ASET DARI MAPPING ---
         ItemAssetMapping.ItemMapping asset = mapping.GetMapping(item.item_object_id);
 
         if (asset == null)

@@ -38,7 +38,7 @@ public class InventoryUIManager : MonoBehaviour
             InventoryDataManager.Instance.OnInventoryLoaded += HandleInventoryLoaded;
             Debug.Log("🔔 [UIManager] Event Handler Didaftarkan di OnEnable.");
 
-            // LAZY LOAD: Panggil StartFetchInventory() yang sekarang akan menggunakan Cache
+            // LAZY LOAD: Panggil StartFetchInventory() yang akan menggunakan Cache
             // Jika data sudah ada dari Awake() (Cache), event akan di-trigger sekarang.
             InventoryDataManager.Instance.StartFetchInventory();
         }
@@ -157,7 +157,7 @@ public class InventoryUIManager : MonoBehaviour
         }
     }
 
-    // --- LOGIKA SELEKSI BARU (Dipanggil oleh InventoryCardDisplay) ---
+    // --- LOGIKA SELEKSI (Dipanggil oleh InventoryCardDisplay) ---
 
     /// <summary>
     /// Handler saat kartu inventaris dipilih atau dibatalkan pilihannya.

@@ -11,7 +11,7 @@ public class LoadingSceneManager : MonoBehaviour
     public Slider loadingSlider;
 
     [Tooltip("Text (TMP) untuk menampilkan persentase 0-100%.")]
-    public TextMeshProUGUI progressText; // Diubah menjadi TextMeshProUGUI
+    public TextMeshProUGUI progressText;
 
     [Header("Scene Destination")]
     [Tooltip("Nama Scene yang akan dimuat setelah loading selesai.")]

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using System.Collections; // Tambahan untuk efek loading asinkron
+using System.Collections; // Untuk efek loading asinkron
 
 public class MainMenuManager : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class MainMenuManager : MonoBehaviour
     /// </summary>
     private GameObject _previousPanel; // Panel sebelumnya sebelum panel saat ini dibuka
 
-    // --- PENAMBAHAN BARU: Pengaturan Suara Klik ---
+    // --- Pengaturan Suara Klik ---
     [Header("Pengaturan Audio Tombol")]
     public AudioSource audioSource; // Komponen AudioSource utama
     public AudioClip clickSound;    // File audio yang akan diputar saat tombol ditekan
@@ -86,7 +86,7 @@ public class MainMenuManager : MonoBehaviour
         _previousPanel = null;
     }
 
-    // --- PENAMBAHAN BARU: Fungsi Pemutar Suara Universal ---
+    // --- Fungsi Pemutar Suara Universal ---
     private void PlayClickSound()
     {
         if (audioSource != null && clickSound != null)
@@ -272,7 +272,7 @@ public class MainMenuManager : MonoBehaviour
     public void OnProfileButtonClicked() { ActivatePanel(profilePanel); }
     public void OnSettingsButtonClicked() { ActivatePanel(settingsPanel); }
 
-    // --- METODE USER INTERFACE LEADERBOARD BARU ---
+    // --- METODE USER INTERFACE LEADERBOARD ---
     public void OnLeaderboardButtonClicked()
     {
         PlayClickSound();

@@ -33,7 +33,7 @@ public class MenuManager : MonoBehaviour
         [Header("Komponen")]
         public Button menuButton; 
         public GameObject menuPanel;
-        public TMP_Text menuText; // Diubah menjadi TMP_Text
+        public TMP_Text menuText;
         /// <summary>
         /// Filled in Awake, not in the Inspector, so the restored scale is whatever the panel had
         /// when the scene loaded.
@@ -98,7 +98,7 @@ public class MenuManager : MonoBehaviour
             currentItem.menuButton.image.sprite = defaultButtonSprite;
             
             if (currentItem.menuText != null) 
-                currentItem.menuText.color = defaultTextColor; // Di-update untuk TMP
+                currentItem.menuText.color = defaultTextColor;
             
             if (useGlobalScaling && currentItem.menuPanel != null)
                 currentItem.menuPanel.transform.localScale = currentItem.defaultScale;
@@ -110,7 +110,7 @@ public class MenuManager : MonoBehaviour
         targetItem.menuButton.image.sprite = activeButtonSprite; 
         
         if (targetItem.menuText != null) 
-            targetItem.menuText.color = activeTextColor; // Di-update untuk TMP
+            targetItem.menuText.color = activeTextColor;
         
         if (useGlobalScaling && targetItem.menuPanel != null)
             targetItem.menuPanel.transform.localScale = targetGlobalScale;

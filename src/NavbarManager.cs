@@ -39,7 +39,7 @@ public class NavbarManager : MonoBehaviour
         }
     }
 
-    // --- FUNGSI TAMBAHAN UNTUK LOADING PERCENTAGE NAVBAR ---
+    // --- FUNGSI UNTUK LOADING NAVBAR ---
     private IEnumerator _StartLocalAsyncLoad(string sceneName)
     {
         // Aktifkan panel loading dulu

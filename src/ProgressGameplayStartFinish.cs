@@ -43,7 +43,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
     [SerializeField] private List<Transform> trackedEntities;
     [SerializeField] private List<IconMover> entityIcons; 
     
-    // --- Dance UI Control (NEW) ---
+    // --- Dance UI Control ---
     [Header("UI Button Control")]
     [Tooltip("Tombol Dance yang akan diaktifkan/dinonaktifkan. Pastikan ini adalah parent dari tombol anak.")]
     [SerializeField] private GameObject danceChildButtonsContainer;
@@ -145,7 +145,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
         }
         // --- END INISIALISASI DICTIONARY ---
 
-        // --- INITIALIZE DANCE BUTTON (NEW) ---
+        // --- INITIALIZE DANCE BUTTON ---
         if (danceChildButtonsContainer != null)
         {
             danceChildButtonsContainer.SetActive(false); // Matikan saat mulai
@@ -523,7 +523,7 @@ public class ProgressGameplayStartFinish : MonoBehaviour
         }
     }
     
-    // --- DANCE BUTTON CONTROL (NEW) ---
+    // --- DANCE BUTTON CONTROL ---
     
     /// <summary>
     /// Mengontrol kemunculan tombol Dance di UI berdasarkan status kepemimpinan Player.

@@ -4,9 +4,6 @@ using UnityEngine.UI; // Wajib: Jika ada Image atau tombol standar
 using System.Globalization; // Wajib: Diperlukan untuk formatting angka Rupiah (N0)
 using System.Collections.Generic; // Wajib: Diperlukan untuk List<int>
 
-// Diasumsikan ItemData, ShopAssetManager, PurchaseManager,
-// dan InventoryDataManager sudah didefinisikan secara terpisah dan di-setup.
-
 public class ShopDetailPanel : MonoBehaviour
 {
     // =======================================================
@@ -203,7 +200,6 @@ public class ShopDetailPanel : MonoBehaviour
         if (rupiahSpecialIndicator != null) rupiahSpecialIndicator.SetActive(false);
 
         // 2. Cek Inventaris (Status Kepemilikan)
-        // Asumsi InventoryDataManager.Instance.HasItem(int id) sudah diimplementasikan
         bool playerAlreadyHasItem = false;
         if (InventoryDataManager.Instance != null)
         {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-// Asumsi: Objek PurchaseManager.Instance dan ItemData ada.
-
 public class ShopSkillManager : MonoBehaviour
 {
     /// <summary>
@@ -92,7 +90,6 @@ public class ShopSkillManager : MonoBehaviour
             // ID 52 Shield Charge
             if (skillController != null)
             {
-                // Asumsi SkillController memiliki metode AddShieldCharge
                 skillController.AddShieldCharge(shieldChargeAmount); 
                 Debug.Log($"[GRANT SUCCESS] Item diberikan: Shield Charge (+{shieldChargeAmount} Shield).");
             }

@@ -13,7 +13,7 @@ public class ThrowableObject : MonoBehaviour
     private float launchIgnoreTime = 0.1f; 
     private float launchTime;
     
-    //Energy & Stun Stats (Sesuai Aturan Baru)
+    //Energy & Stun Stats
     [Header("Throw Object Type & Stats")]
     public ThrowableType objectType;
     
